@@ -1,0 +1,11 @@
+namespace BlazorSharedUI
+{
+    /// <summary>
+    /// The kind of host the shared UI is running in.
+    /// </summary>
+    public enum EnvironmentType
+    {
+        Web,
+        BlazorNative
+    }
+}

@@ -1,0 +1,5 @@
+namespace BlazorSharedUI.Pages.Settings;
+
+public partial class CustomProtocols
+{
+}

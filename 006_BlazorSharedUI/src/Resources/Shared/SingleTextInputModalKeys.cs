@@ -1,0 +1,7 @@
+namespace BlazorSharedUI.Resources.Shared;
+/// <summary>
+/// This class defines no keys.
+/// </summary>
+public class SingleTextInputModalKeys
+{
+}

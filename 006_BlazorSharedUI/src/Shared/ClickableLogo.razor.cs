@@ -1,0 +1,8 @@
+using Microsoft.AspNetCore.Components;
+
+namespace BlazorSharedUI.Shared
+{
+    public partial class ClickableLogo
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace BlazorSharedUI;
+
+/// <summary>
+/// Empty marker type, used as a key for shared localized resources.
+/// </summary>
+public class SharedResource
+{
+}

@@ -1,0 +1,9 @@
+namespace Domain.Models.Contexts
+{
+    /// <summary>
+    /// Declares no members.
+    /// </summary>
+    public class OrganizationContext
+    {
+    }
+}
