@@ -381,3 +381,61 @@ public class ProtocolRecord
 
     public virtual ICollection<ExerciseRecord> ExerciseRecord { get; set; }
 }
+
+/// <summary>
+/// One custom field definition of a source database; a combo field offers Option0 to Option9.
+/// </summary>
+public class CustomFieldRecord
+{
+    public long Id { get; set; }
+
+    public bool Active { get; set; }
+
+    public bool Combo { get; set; }
+
+    public bool Enabled { get; set; }
+
+    public bool Required { get; set; }
+
+    public string LabelName { get; set; }
+
+    public string? Option0 { get; set; }
+
+    public string? Option1 { get; set; }
+
+    public string? Option2 { get; set; }
+
+    public string? Option3 { get; set; }
+
+    public string? Option4 { get; set; }
+
+    public string? Option5 { get; set; }
+
+    public string? Option6 { get; set; }
+
+    public string? Option7 { get; set; }
+
+    public string? Option8 { get; set; }
+
+    public string? Option9 { get; set; }
+}
+
+/// <summary>
+/// One row of the dueDateRecord view: when a person's next fit test with a mask is due.
+/// </summary>
+public class DueDateRecord
+{
+    public string? Company { get; set; }
+
+    public DateTime? DueDate { get; set; }
+
+    public string? FirstName { get; set; }
+
+    public string? IdNumber { get; set; }
+
+    public bool? Inactive { get; set; }
+
+    public string? LastName { get; set; }
+
+    public string? MaskDescription { get; set; }
+}
