@@ -467,11 +467,11 @@ namespace AccessUtils
                 
 
                 if (m_is802x)
-                    entity.Property(e => e.Pass10)
-                    .HasColumnName("PASS10").HasConversion(StringYNConverter);
+                    entity.Property(e => e.Pass1)
+                    .HasColumnName("PASS1").HasConversion(StringYNConverter);
                 else
-                    entity.Property(e => e.Pass10).IsRequired()
-                    .HasColumnName("PASS10")
+                    entity.Property(e => e.Pass1).IsRequired()
+                    .HasColumnName("PASS1")
                     .HasColumnType("BOOLEAN");
 
 

@@ -399,25 +399,25 @@ public class CustomFieldRecord
 
     public string LabelName { get; set; }
 
-    public string? Option0 { get; set; }
+    public string Option0 { get; set; }
 
-    public string? Option1 { get; set; }
+    public string Option1 { get; set; }
 
-    public string? Option2 { get; set; }
+    public string Option2 { get; set; }
 
-    public string? Option3 { get; set; }
+    public string Option3 { get; set; }
 
-    public string? Option4 { get; set; }
+    public string Option4 { get; set; }
 
-    public string? Option5 { get; set; }
+    public string Option5 { get; set; }
 
-    public string? Option6 { get; set; }
+    public string Option6 { get; set; }
 
-    public string? Option7 { get; set; }
+    public string Option7 { get; set; }
 
-    public string? Option8 { get; set; }
+    public string Option8 { get; set; }
 
-    public string? Option9 { get; set; }
+    public string Option9 { get; set; }
 }
 
 /// <summary>
@@ -425,17 +425,17 @@ public class CustomFieldRecord
 /// </summary>
 public class DueDateRecord
 {
-    public string? Company { get; set; }
+    public string Company { get; set; }
 
     public DateTime? DueDate { get; set; }
 
-    public string? FirstName { get; set; }
+    public string FirstName { get; set; }
 
-    public string? IdNumber { get; set; }
+    public string IdNumber { get; set; }
 
     public bool? Inactive { get; set; }
 
-    public string? LastName { get; set; }
+    public string LastName { get; set; }
 
-    public string? MaskDescription { get; set; }
+    public string MaskDescription { get; set; }
 }
