@@ -126,7 +126,7 @@ namespace RenneRix
 		/// Standard device automatically use 1000msec interval
 		/// </param>
 		/// <returns>true : success , false : failed</returns>
-		public abstract Task<bool> StartRealtime(int ambientPurgeSeconds, int ambientSampleSeconds, int maskPurgeSeconds, int realtimeIntervalMsec, bool? n95Mode);
+		public abstract Task<bool> StartRealtime(int ambientPurgeSeconds, int ambientSampleSeconds, int maskPurgeSeconds, int realtimeIntervalMsec, bool? n95Mode = null);
 
 		/// <summary>
 		/// Start macro based on macro exercise protocols. Only for pro model device.
@@ -241,6 +241,7 @@ namespace RenneRix
 		{
 			Respirator = 0,
 			Ambient = 1,
+			Mask = Respirator, // the line from the mask, as the respirator valve
 		}
         public abstract Task<bool> SetValve(DeviceValve valve);
 

@@ -55,7 +55,7 @@ namespace RenneRix
         /// Numeric counterpart of ToNormalizedString without the N95 cap: thresholded values return
         /// their excess, e.g. threshold + 150.4 gives 150.
         /// </summary>
-        public static int ToNormalizedInt(double fitFactor, bool n95)
+        public static int ToNormalizedInt(double fitFactor, bool n95 = false)
         {
             double temp = fitFactor;
 
@@ -199,7 +199,12 @@ namespace RenneRix
         AP,
         AS,
         MP,
-        MS
+        MS,
+        // The names the UI reads phases by: the ambient sample, and the mask sample it measures through.
+        Ambient = AS,
+        Mask = MS,
+        Sampling = MS,
+        PassOne = MS,
     }
 
     public enum DeviceConnectionType
@@ -207,6 +212,11 @@ namespace RenneRix
         Debug,
         USB,
         LocalNetwork,
+        Serial,
+        Network,
+        WebSerial,
+        Simulator,
+        FEMA_MELNELIX_NETWORK,
     }
 
 }

@@ -6,6 +6,10 @@ namespace BlazorSharedUI
     public enum EnvironmentType
     {
         Web,
-        BlazorNative
+        BlazorNative,
+        BlazorWasm,
+        BlazorWASM,
+        BlazorWeb,
+        Cloud
     }
 }

@@ -331,8 +331,8 @@ namespace BlazorSharedUI
                     lastAmbient = report.Exercises.Last().AmbientSampleDensity;
                     // Only the protocol's exercises carry mask values. The ambient list keeps
                     // every entry, including the trailing one used for averaging.
-                    maskValues = report.Exercises.Take(protocol.Exercises.Count).Select(e => e.MaskSampleDensity).ToArray();
-                    ambientValues = report.Exercises.Select(e => e.AmbientSampleDensity).ToArray();
+                    maskValues = report.Exercises.Take(protocol.Exercises.Count).Select(e => (double)e.MaskSampleDensity).ToArray();
+                    ambientValues = report.Exercises.Select(e => (double)e.AmbientSampleDensity).ToArray();
                     break;
                 }
             }

@@ -7,16 +7,6 @@ using Api.Client;
 namespace BlazorSharedUI;
 
 /// <summary>
-/// Host the shared UI runs in; IsWeb is derived from it.
-/// </summary>
-public enum EnvironmentType
-{
-    Web,
-    Windows,
-    iPad
-}
-
-/// <summary>
 /// Application-wide state shared by UI components: user, organization, operator, devices, settings
 /// and printing.
 /// </summary>

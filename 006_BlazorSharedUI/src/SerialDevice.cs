@@ -1015,7 +1015,7 @@ public class SerialDevice : Device
         device.m_WriteDBConfirmation = confirmation;
     }
     
-    public override async Task<DBInfo?> ReadDB(DBInfo db)
+    public override async Task<DBInfo> ReadDB(DBInfo db)
     {
         var packetSize = 4096;
         var maxRetry = 3;

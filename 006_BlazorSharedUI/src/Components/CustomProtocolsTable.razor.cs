@@ -1,7 +1,6 @@
 using Api.Client;
 using Api.Client.Factories;
 using Blazored.LocalStorage;
-using BlazorSharedUI.Services.BLEServices;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;

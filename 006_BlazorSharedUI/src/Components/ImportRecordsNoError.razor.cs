@@ -1,8 +1,6 @@
 using Api.Client;
 using Blazored.LocalStorage;
 using Blazored.Modal.Services;
-using BlazorSharedUI.Components.Devices;
-using BlazorSharedUI.Components.Modals;
 using BlazorSharedUI.Models;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;

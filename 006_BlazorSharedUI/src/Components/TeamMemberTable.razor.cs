@@ -2,7 +2,6 @@ using Api.Client;
 using Api.Client.Factories;
 using Blazored.Modal;
 using Blazored.Modal.Services;
-using BlazorSharedUI.MultiTenant;
 using BlazorSharedUI.Shared;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;

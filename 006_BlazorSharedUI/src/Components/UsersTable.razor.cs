@@ -1,6 +1,5 @@
 using Api.Client;
 using Api.Client.Factories;
-using BlazorSharedUI.MultiTenant;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Authorization;

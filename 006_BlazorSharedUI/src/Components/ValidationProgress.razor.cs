@@ -1,8 +1,6 @@
 using Api.Client;
 using Api.Client.Factories;
-using BlazorSharedUI.MultiTenant;
 using BlazorSharedUI.Shared;
-using BlazorSharedUI.Utility;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Authorization;

@@ -2,8 +2,6 @@ using Blazored.Modal;
 using Blazored.Modal.Services;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Localization;
-using StringsLocalizer;
-using DeviceSimulatorClient;
 
 namespace BlazorSharedUI.Pages
 {

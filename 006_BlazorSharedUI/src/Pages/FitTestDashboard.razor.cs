@@ -2,6 +2,7 @@ using Api.Client;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Microsoft.JSInterop;
 
 
 namespace BlazorSharedUI.Pages

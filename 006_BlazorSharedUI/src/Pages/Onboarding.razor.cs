@@ -1,4 +1,3 @@
-using Melnelix_v2.Library.Core.Models;
 using Api.Client;
 using Blazored.Modal.Services;
 using Blazored.Modal;
@@ -9,7 +8,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
 using Serilog;
-using Melnelix_v2.Library.Core.Entity;
 using BlazorSharedUI.Models;
 using Blazor.AdminLte.Models;
 using Microsoft.AspNetCore.Components.Authorization;

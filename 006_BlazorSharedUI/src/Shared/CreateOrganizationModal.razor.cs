@@ -14,7 +14,6 @@ using System.ComponentModel.DataAnnotations;
 using System.Threading.Tasks;
 using System.Web;
 using System.Dynamic;
-using Api.Client.LoggingExtensions;
 using Microsoft.AspNetCore.Authorization;
 
 namespace BlazorSharedUI.Shared

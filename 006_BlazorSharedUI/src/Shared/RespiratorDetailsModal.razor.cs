@@ -2,7 +2,6 @@ using Api.Client;
 using Api.Client.Factories;
 using Blazored.Modal;
 using Blazored.Modal.Services;
-using BlazorSharedUI.Helpers;
 using BlazorSharedUI.Models;
 using BlazorSharedUI.Resources.Shared;
 using Microsoft.AspNetCore.Authorization;

@@ -1,4 +1,3 @@
-using Melnelix.Shared;
 using Api.Client;
 using Api.Client.Factories;
 using RenneRix;

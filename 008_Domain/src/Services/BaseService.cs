@@ -1,5 +1,4 @@
 using AutoMapper;
-using Domain.Exceptions;
 
 namespace Domain.Services
 {

@@ -20,13 +20,13 @@ namespace Domain.Services
         }
 
         /// <summary>
-        /// Only TextBox and Number fields are stored; for any other FieldType this method does
+        /// Only Text and Number fields are stored; for any other FieldType this method does
         /// nothing and saves nothing.
         /// </summary>
         public async Task Create(ManageFieldModel field, int orgID)
         {
 
-            if (field.FieldType == FieldType.TextBox || field.FieldType == FieldType.Number)
+            if (field.FieldType == FieldType.Text || field.FieldType == FieldType.Number)
             {
                 CustomField customField = new CustomField();
                 customField.OrganizationId = orgID;

@@ -77,7 +77,8 @@ namespace Domain.Services
 
         public async Task<bool> Update(FitTestModel test, CancellationToken ct)
         {
-            DbContext.Entry(test).State = EntityState.Modified;
+            var entity = await DbContext.FitTests.FindAsync(new object?[] { test.Id }, ct);
+            DbContext.Entry(entity).CurrentValues.SetValues(test);
             await DbContext.SaveChangesAsync(ct);
             return true;
         }

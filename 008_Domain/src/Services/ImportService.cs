@@ -510,21 +510,22 @@ namespace Domain.Services
                                                     // test is stored without a device.
                                                     RenneRix? device = await GetOrCreateDevice(fitTest.SerialNumber, ct);
                                                     var newTest = await FitTests.Create(
-                                                        personEntityId: existingPersonId,
-                                                        operatorId: null,
-                                                        operatorName: operatorName,
-                                                        respiratorEntityId: backendRespirator.Id,
-                                                        renneRixId: device?.Id,
-                                                        protocolEntityId: protocol.Id,
+                                                        personId: existingPersonId,
+                                                        testerId: null,
+                                                        testerName: operatorName,
+                                                        respiratorId: backendRespirator.Id,
+                                                        deviceId: device?.Id,
+                                                        protocolId: protocol.Id,
                                                         ambient: fitTest.AverageAmbient,
-                                                        overallFF: fitTest.OverallFitFactor,
+                                                        fitfactor: fitTest.OverallFitFactor,
                                                         comfortScore: null,
                                                         comfortCompetency: null,
                                                         comfortValidation: null,
                                                         maskSize: fitTest.MaskSize,
                                                         examDate: DateTimeOffset.ParseExact(fitTest.TestDate, "yyyy-MM-dd HH:mm:ss", null),
                                                         exercises: ParseExercises(protocol, fitTest),
-                                                        includePassFail: false,
+                                                        n95Enabled: false,
+                                                        notes: null,
                                                         externalId: null,
                                                         resultStatus: null,
                                                         ct: ct
@@ -1179,7 +1180,7 @@ namespace Domain.Services
                             var allFitTests = await FitTests.ListReport(orgId, ct);
 
                             //If this fit test exists, this is a duplicate record
-                            if (allFitTests.Where(ft => ft.ExternalId == fitTest.ExternalId).Any())
+                            if (fitTest.ExternalId != null && allFitTests.Where(ft => ft.ExternalId == fitTest.ExternalId).Any())
                             {
                                 importResult.AddError(ImportResult.DuplicateTest, i);
                                 var testDisplay = GetFitTestModelFromImportFitTest(fitTest);
@@ -1291,7 +1292,7 @@ namespace Domain.Services
             // Ids that do not resolve to a person with an IdNumber are skipped.
             foreach (var id in ids)
             {
-                MfdbPerson? person = GenerateMfdbPerson(await People.GetByEntity(id));
+                MfdbPerson? person = GenerateMfdbPerson(await People.GetByEntity(id, CancellationToken.None));
                 if (person is not null)
                 {
                     PeopleData.Add(person);
@@ -1300,16 +1301,16 @@ namespace Domain.Services
                     // tests or daily checks.
                     if (!cleanCopy)
                     {
-                        var fitTests = await FitTests.ListReportsForUser(id);
+                        var fitTests = await FitTests.ListReportsForUser(id, CancellationToken.None);
                         foreach (var fitTest in fitTests)
                         {
                             // Protocol and respirator are resolved again by name from the report.
                             // If either cannot be found, the test is left out of the export.
-                            var protocol = await Protocols.GetByNameEntity(tenantId, fitTest.ProtocolName);
+                            var protocol = await Protocols.GetByNameEntity(tenantId, fitTest.ProtocolName, CancellationToken.None);
                             MfdbProtocol? protocolModel = GenerateMfdbProtocol(protocol);
 
-                            var respManu = await Respirators.GetManufacturerByNameEntity(fitTest.RespiratorManufacturerName);
-                            var resp = await Respirators.GetByEntity(tenantId, respManu, fitTest.RespiratorModel);
+                            var respManu = await Respirators.GetManufacturerByNameEntity(fitTest.RespiratorManufacturerName, CancellationToken.None);
+                            var resp = await Respirators.GetByEntity(tenantId, respManu, fitTest.RespiratorModel, CancellationToken.None);
                             MfdbRespirator? respModel = GenerateMfdbRespirator(resp);
 
                             MfdbFitTest? test = GenerateMfdbFitTest(person, protocolModel, respModel, fitTest);
@@ -1327,7 +1328,7 @@ namespace Domain.Services
             {
                 foreach (var r in respirators)
                 {
-                    var entity = await Respirators.GetByEntityWithManufacturer(r.Id);
+                    var entity = await Respirators.GetByEntityWithManufacturer(r.Id, CancellationToken.None);
                     var model = GenerateMfdbRespirator(entity);
                     if (model is not null)
                     {
@@ -1342,7 +1343,7 @@ namespace Domain.Services
                 {
                     if (p?.Name is not null)
                     {
-                        var entity = await Protocols.GetByNameEntity(tenantId, p.Name);
+                        var entity = await Protocols.GetByNameEntity(tenantId, p.Name, CancellationToken.None);
                         var model = GenerateMfdbProtocol(entity);
                         if (model is not null)
                         {
@@ -1356,7 +1357,7 @@ namespace Domain.Services
             if (!cleanCopy)
             {
                 var validationChecks = await Validations.ListByTenant(tenantId);
-                var devices = await Devices.List();
+                var devices = await Devices.List(CancellationToken.None);
                 foreach (var vc in validationChecks)
                 {
                     // A check whose device is not in the list has no serial and is left out.
@@ -1490,7 +1491,7 @@ namespace Domain.Services
                 ShowOperatorSignature = false,
                 ShowEmployeeSignature = false,
                 Notes = fitTest.PeopleNote,
-                ResultStatus = fitTest.OverallPass ? Entities.ResultStatus.Pass : Entities.ResultStatus.Fail,
+                ResultStatus = fitTest.OverallPass ? Entities.ResultStatus.Passed : Entities.ResultStatus.Failed,
                 Exercises = new List<FitTestReportExercise>(),
                 CanBeSynced = false
             };
@@ -2693,21 +2694,22 @@ namespace Domain.Services
                     // to have at least that many.
                     var exercises = ParseExercises(protocol, fitTest);
                     var newTest = await FitTests.Create(
-                        personEntityId: personEntityId,
-                        operatorId: null,
-                        operatorName: fitTest.OperatorName,
-                        respiratorEntityId: resp.Id,
-                        renneRixId: null,
-                        protocolEntityId: protocol.Id,
+                        personId: personEntityId,
+                        testerId: null,
+                        testerName: fitTest.OperatorName,
+                        respiratorId: resp.Id,
+                        deviceId: null,
+                        protocolId: protocol.Id,
                         ambient: fitTest.AverageAmbient,
-                        overallFF: fitTest.OverallFitFactor,
+                        fitfactor: fitTest.OverallFitFactor,
                         comfortScore: null,
                         comfortCompetency: null,
                         comfortValidation: null,
                         maskSize: fitTest.MaskSize,
                         examDate: fitTest.ExamDate,
                         exercises: exercises,
-                        includePassFail: false,
+                        n95Enabled: false,
+                        notes: null,
                         externalId: null,
                         resultStatus: null,
                         ct: ct

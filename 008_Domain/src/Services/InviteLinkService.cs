@@ -2,7 +2,6 @@ using AutoMapper;
 using Azure.Core;
 using Domain.Entities;
 using Domain.Entities.Permissions;
-using Domain.Extensions;
 using Domain.Models.InviteLink;
 using Domain.Models.Organization;
 using Domain.Services.EmailService;

@@ -1,12 +1,10 @@
 using AutoMapper;
 using Domain.Entities;
 using Domain.Entities.CustomFields;
-using Domain.Entities.Document;
 using Domain.Entities.Membership;
 using Domain.Models.Contexts;
 using Domain.Models.CustomField;
 using Domain.Models.InviteLink;
-using Domain.Models.Members;
 using Domain.Models.Organization;
 using Domain.Models.Protocol;
 using Domain.Models.Region;
@@ -72,7 +70,7 @@ namespace Domain.Services
 
             // The copies are made under both the new tenant and the new top-level organization.
             // The final save persists anything the respirator service left pending.
-            await respiratorService.makeCopyOfDefaultRespirators(tenantId, topid);
+            await respiratorService.makeCopyOfDefaultRespirators(tenantId, topid, CancellationToken.None);
 			await DbContext.SaveChangesAsync();
 
         }

@@ -1,17 +1,10 @@
 using AutoMapper;
-using DbContext;
 using Domain.Entities;
-using Domain.Extensions;
-using Domain.Models.Credential;
-using Domain.Models.DeviceType;
-using Domain.Models.Fit;
 using Domain.Models.Organization;
 using Domain.Models.Person;
 using Domain.Models.Protocol;
-using Domain.Models.Status;
 using Microsoft.EntityFrameworkCore;
 using SharedLib;
-using Utility.Services;
 
 namespace Domain.Services
 {

@@ -1,5 +1,4 @@
 using AutoMapper;
-using DbContext;
 using Domain.Entities;
 using Domain.Entities.Membership;
 using Domain.Models.Person;
@@ -236,7 +235,7 @@ namespace Domain.Services
 
         public async Task<bool> UnDelete(int id, CancellationToken ct)
         {
-            Person? person = await GetByEntity(id, ct);
+            Person? person = await DbContext.Persons.IgnoreQueryFilters().FirstOrDefaultAsync(p => p.Id == id, ct);
             if (person != null)
             {
                 person.DeletedDate = null;

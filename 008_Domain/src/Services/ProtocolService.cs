@@ -1,5 +1,4 @@
 using Domain.Entities;
-using Domain.Enumarator;
 using AutoMapper;
 using Microsoft.EntityFrameworkCore;
 using Domain.Models.Protocol;

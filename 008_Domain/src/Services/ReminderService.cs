@@ -1,5 +1,4 @@
 using Domain.Entities;
-using Domain.Enums;
 using Domain.Models.Reminders;
 using Domain.Services;
 using Microsoft.EntityFrameworkCore;

@@ -5,20 +5,15 @@ using System.Net.Mail;
 using System.Threading;
 using System.Threading.Tasks;
 using Domain.Entities;
-using Domain.Enums;
 using Domain.Models;
 using AutoMapper;
 using Microsoft.EntityFrameworkCore;
 using Domain.Models.Respirator;
 using System.Text.Json;
 using Azure;
-using Domain.Models.Address;
-using Domain.Models.Jobsite;
 using Domain.Models.User;
 using System.Diagnostics.CodeAnalysis;
 using Azure.Storage.Blobs.Models;
-using Domain.Models.Feed;
-using Domain.Models.SettingProfile;
 
 namespace Domain.Services
 {
@@ -534,7 +529,7 @@ namespace Domain.Services
             return result;
         }
 
-        public async void UpdateManufacturersTenantId(CancellationToken ct)
+        public async void UpdateManufacturersTenantId(CancellationToken ct = default)
         {
             var manufacturersToUpdate = await DbContext.RespiratorManufacturers.ToListAsync(ct);
             foreach (var manufacturer in manufacturersToUpdate)

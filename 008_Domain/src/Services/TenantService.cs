@@ -1,6 +1,5 @@
 using Domain.Entities;
 using Domain.Models.Organization;
-using Domain.Models.Property;
 using Domain.Models.Tenant;
 using Microsoft.EntityFrameworkCore;
 

@@ -1,6 +1,5 @@
 using AutoMapper;
 using Domain.Entities;
-using Domain.Mapper;
 using Domain.Models.ValidationCheck;
 using Microsoft.EntityFrameworkCore;
 using static Domain.Models.ValidationCheck.ValidationCheckModel;

@@ -1,5 +1,4 @@
 using Api.Client;
-using Api.Client.Extensions;
 using Api.Client.Factories;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
@@ -8,7 +7,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Localization;
-using BlazorSharedUI.Helper;
 using BlazorSharedUI.Components;
 using Serilog;
 using Blazored.Modal;

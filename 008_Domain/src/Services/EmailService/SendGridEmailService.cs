@@ -174,15 +174,15 @@ namespace Domain.Services.EmailService
         /// </summary>
         public static Dictionary<string, string> ReminderLanguageTemplateMap = new Dictionary<string, string>() 
         {
-            { "en", "YOUR_SENDGRID_TEMPLATE_ID_REMINDER_EN" }
+            { "en-US", "YOUR_SENDGRID_TEMPLATE_ID_REMINDER_EN" }
         };
         public static Dictionary<string, string> ReminderLanguageSubjectMap = new Dictionary<string, string>() 
         {
-            { "en", "Fit Test Reminder" }
+            { "en-US", "Fit Test Reminder" }
         };
         public static Dictionary<string, string> ReminderLanguageBodyMap = new Dictionary<string, string>()
         {
-            { "en", "Your fit test is expiring in {numDays} days. Please schedule a new fit test with your fit test provider." }
+            { "en-US", "Your fit test is expiring in {numDays} days. Please schedule a new fit test with your fit test provider." }
         };
         /// <summary>
         /// Sends one batched message with a separate template data object per person; both lists
@@ -191,7 +191,7 @@ namespace Domain.Services.EmailService
         public async Task FitTestExpirationReminders(List<RemindPersonModel> personsToRemind)
         {
             // NOTE: for now, uses email addresses for all of the reminders.
-            var recieverEmails = personsToRemind.Select(s => new EmailAddress(s.CommunicationMethods.Where(cm => cm.Type == Domain.Models.Reminders.CommunicationMethodType.Email && cm.Enabled).Select(cm => cm.Value).FirstOrDefault(), s.Name)).ToList();
+            var recieverEmails = personsToRemind.Select(s => new EmailAddress(s.CommunicationMethods.Where(cm => cm.Type == Domain.Entities.CommunicationMethodType.Email && cm.Enabled).Select(cm => cm.Value).FirstOrDefault(), s.Name)).ToList();
 
             // The whole batch uses the first person's organisation language, so callers group
             // reminders by language; an empty list throws here.

@@ -17,7 +17,7 @@ public class TwilioSmsService
     /// </summary>
     public static Dictionary<String, String> LanguageBodyMap = new()
     {
-        {"en", "Your fit test is expiring in {0} days. Please schedule a new fit test with your fit test provider, {1}."},
+        {"en-US", "Your fit test is expiring in {0} days. Please schedule a new fit test with your fit test provider, {1}."},
     };
 
     private readonly ITwilioRestClient twilioRestClient;

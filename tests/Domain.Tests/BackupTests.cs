@@ -1,0 +1,26 @@
+using Domain.Models.Person;
+using Domain.Services;
+
+namespace Domain.Tests;
+
+public class BackupTests
+{
+    [Fact]
+    public async Task BackupIsWrittenAfterAChangeOnly()
+    {
+        using var db = new TestDatabase().Start();
+        int Archives() => Directory.GetFiles(db.ZipDir, "Archive*.zip").Length;
+
+        // The start's backup after seeding, then one with nothing changed since.
+        db.Backup.CreateBackup(false);
+        int afterStart = Archives();
+        db.Backup.CreateBackup(false);
+        Assert.Equal(afterStart, Archives());
+
+        await db.Get<PersonService>().CreateFromModel(1, new ManagePersonModel { FirstName = "Ann", LastName = "Lee" }, CancellationToken.None);
+        db.Backup.CreateBackup(false);
+        Assert.Equal(afterStart + 1, Archives());
+        using var zip = System.IO.Compression.ZipFile.OpenRead(Path.Combine(db.ZipDir, $"Archive{afterStart + 1}.zip"));
+        Assert.Contains(zip.Entries, e => e.Name == "Melnelix.db");
+    }
+}
