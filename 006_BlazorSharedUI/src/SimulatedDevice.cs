@@ -24,11 +24,15 @@ namespace BlazorSharedUI
 		bool _supportWriteDb;
 		bool _supportReadCompressionDb;
 
+		/// <summary>
+		/// Where the device simulator service listens; the program sets it from its settings.
+		/// </summary>
+		public static string SimulatorUrl { get; set; } = "https://localhost:7110";
+
 		public SimulatedDevice(string serial)
 		{
-			// The simulator endpoint is fixed here, so every instance talks to the same local
-			// service whatever the serial.
-			this.client = new DeviceSimulator.Api.Client("https://localhost:7110", new System.Net.Http.HttpClient());
+			// Every instance talks to the same simulator service whatever the serial.
+			this.client = new DeviceSimulator.Api.Client(SimulatorUrl, new System.Net.Http.HttpClient());
 			_dummySerial = serial;
 			this.client = client;
 		}

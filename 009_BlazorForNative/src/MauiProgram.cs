@@ -4,7 +4,6 @@ using System.Reflection;
 using System.Net.Http.Headers;
 using System.IO.Ports;
 using RenneRix;
-using RenneRix.Model;
 using Api.Client.Factories;
 using Blazor.AdminLte;
 using Blazored.LocalStorage;
@@ -27,7 +26,6 @@ using Serilog;
 using Serilog.Core;
 using Serilog.Events;
 using System.Windows.Forms;
-using RenneRix.Exceptions;
 using CommunityToolkit.Maui;
 using Domain.Seed;
 using EULAFormLib;
@@ -70,6 +68,28 @@ public static class MauiProgram
         
         builder.Configuration.AddConfiguration(configurationRoot);
         
+        AddProgramServices(builder.Services, builder.Configuration);
+        builder.Services.AddMauiBlazorWebView();
+        string filesPath = FileSystem.Current.AppDataDirectory;
+
+        var app = builder.Build();
+        if (!StartData(app.Services, builder.Configuration))
+        {
+            MessageBox.Show("There was an error while migrating your data. DO NOT uninstall or re-install the app. Make a copy of your existing database. Contact Melnelix for support.", "AccuFIT PC Software Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            // Exit code 111 marks a failed data migration. The app never returns from
+            // CreateMauiApp in this case.
+            Environment.Exit(111);
+        }
+
+        return app;
+    }   
+
+    /// <summary>
+    /// What CreateMauiApp sets up once the licence is accepted and before the app is built: the
+    /// folders, logging and services. stubs/host, which stands in for the Windows head, calls it too.
+    /// </summary>
+    public static void AddProgramServices(IServiceCollection services, IConfiguration configuration)
+    {
         // All app folders sit under the user's Documents folder. CreateDirectory does nothing when
         // a folder already exists, so this is safe on every start.
         string basepath = Path.Combine(Environment.GetFolderPath( Environment.SpecialFolder.MyDocuments), "Melnelix");
@@ -99,54 +119,53 @@ public static class MauiProgram
                 fileSizeLimitBytes: 1073741824L)
             .CreateLogger();
 
-        builder.Services.AddMauiBlazorWebView();
-        builder.Services.AddSingleton<Serilog.ILogger>(Log.Logger);        
-        builder.Services.AddLogging(logging =>
+        services.AddSingleton<Serilog.ILogger>(Log.Logger);        
+        services.AddLogging(logging =>
         {
             logging.AddFilter("Microsoft.AspNetCore.Components.WebView", LogLevel.Trace);
         });
 
-        builder.Services.AddTransient<BaseClientFactory, BlazorForNative.Client.NativeAPIClientFactory>();
-        builder.Services.AddBlazoredLocalStorage();
-        builder.Services.AddBlazoredModal();
-        builder.Services.AddAdminLte();
-        builder.Services.AddLocalization(options => options.ResourcesPath = "Resources");
-        builder.Services.Configure<FileServiceOptions>(builder.Configuration.GetSection("UploadedFileStorage"));
-        builder.Services.AddTransient<IFileService, LocalFileStorageService>();
+        services.AddTransient<BaseClientFactory, BlazorForNative.Client.NativeAPIClientFactory>();
+        services.AddBlazoredLocalStorage();
+        services.AddBlazoredModal();
+        services.AddAdminLte();
+        services.AddLocalization(options => options.ResourcesPath = "Resources");
+        services.Configure<FileServiceOptions>(configuration.GetSection("UploadedFileStorage"));
+        services.AddTransient<IFileService, LocalFileStorageService>();
         // The context is transient, so each resolve gets a new instance, while its options are
         // scoped.
-        builder.Services.AddDbContext<MelnelixBaseDbContext, SQLiteDbContext>(ServiceLifetime.Transient, ServiceLifetime.Scoped);
-        builder.Services.AddTransient<PersonService>();
-        builder.Services.AddTransient<CustomFieldService>();
-        builder.Services.AddTransient<ProtocolService>();
-        builder.Services.AddTransient<RenneRixService>();
-        builder.Services.AddTransient<RespiratorService>();
-        builder.Services.AddTransient<FitTestService>();
-        builder.Services.AddTransient<OrganizationService>();
-        builder.Services.AddTransient<ValidationCheckService>();
+        services.AddDbContext<MelnelixBaseDbContext, SQLiteDbContext>(ServiceLifetime.Transient, ServiceLifetime.Scoped);
+        services.AddTransient<PersonService>();
+        services.AddTransient<CustomFieldService>();
+        services.AddTransient<ProtocolService>();
+        services.AddTransient<RenneRixService>();
+        services.AddTransient<RespiratorService>();
+        services.AddTransient<FitTestService>();
+        services.AddTransient<OrganizationService>();
+        services.AddTransient<ValidationCheckService>();
         
-        builder.Services.AddTransient<ImportService>();
+        services.AddTransient<ImportService>();
         
-        builder.Services.AddTransient<UserService>();
-        builder.Services.AddTransient<PdfService>();
-        builder.Services.AddTransient<TenantService>();
-        builder.Services.AddTransient<IntegrationService>();
-        builder.Services.AddTransient<InviteLinkService>();
-        builder.Services.AddTransient<RegionService>();
-        builder.Services.AddScoped<IAppState, AppState>();
+        services.AddTransient<UserService>();
+        services.AddTransient<PdfService>();
+        services.AddTransient<TenantService>();
+        services.AddTransient<IntegrationService>();
+        services.AddTransient<InviteLinkService>();
+        services.AddTransient<RegionService>();
+        services.AddScoped<IAppState, AppState>();
+        services.AddScoped<Microsoft.AspNetCore.Components.Authorization.AuthenticationStateProvider, AnonymousAuthenticationStateProvider>();
         
-        builder.Services.Configure<EmailOptions>(builder.Configuration.GetSection("Email"));
-        builder.Services.AddTransient<IEmailService, DummyEmailService>();
+        services.Configure<EmailOptions>(configuration.GetSection("Email"));
+        services.AddTransient<IEmailService, DummyEmailService>();
         
         // The upload path is required. Without it startup stops here rather than failing later in
         // the file service.
-        string? uploadedFilePath = builder.Configuration["UploadedFileStorage:Path"];
+        string? uploadedFilePath = configuration["UploadedFileStorage:Path"];
         if (uploadedFilePath == null)
         {
             throw new Exception("UploadedFileStorage section is missing from configuration.");
         }
         string path = System.Environment.ExpandEnvironmentVariables(uploadedFilePath);
-        string filesPath = FileSystem.Current.AppDataDirectory;
         // Failing to create the upload folder is only written to the console, and startup goes on.
         try
         {
@@ -166,16 +185,22 @@ public static class MauiProgram
 
         // The keyed "Autogen" mapper must be asked for by key. A plain Mapper request, as in the
         // migration scope below, gets the domain mapper registered next.
-        builder.Services.AddKeyedSingleton<Mapper>("Autogen", new Mapper(BlazorForNative.Client.MapperInitialization.config));
-        builder.Services.AddSingleton<Mapper>(new Mapper(mapperConfig));
+        services.AddKeyedSingleton<Mapper>("Autogen", new Mapper(BlazorForNative.Client.MapperInitialization.config));
+        services.AddSingleton<Mapper>(new Mapper(mapperConfig));
+    }
 
-        var app = builder.Build();
+    /// <summary>
+    /// The data steps of the start: the one-time copy of old data, migrations, seed and backups, then
+    /// the version and system log. False when the old data could not be copied, which ends the start.
+    /// </summary>
+    public static bool StartData(IServiceProvider appServices, IConfiguration configuration)
+    {
         // The backup service reads the same configuration as the app, so its paths match the
         // connection strings read here.
-        BackupService backupService = new(builder.Configuration);
-        string? destination = builder.Configuration["ConnectionStrings:BackupDestination"];
-        string? source = builder.Configuration["ConnectionStrings:SQLiteSource"];
-        string? oldSource = builder.Configuration["ConnectionStrings:SQLiteSourceOld"];
+        BackupService backupService = new(configuration);
+        string? destination = configuration["ConnectionStrings:BackupDestination"];
+        string? source = configuration["ConnectionStrings:SQLiteSource"];
+        string? oldSource = configuration["ConnectionStrings:SQLiteSourceOld"];
 
         bool problem = false;
         try
@@ -202,17 +227,12 @@ public static class MauiProgram
 
         if (problem)
         {
-            MessageBox.Show("There was an error while migrating your data. DO NOT uninstall or re-install the app. Make a copy of your existing database. Contact Melnelix for support.", "AccuFIT PC Software Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-            // Exit code 111 marks a failed data migration. The app never returns from
-            // CreateMauiApp in this case.
-            Environment.Exit(111);
+            return false;
         }
-        else
-        {
-                
+
             // A scope is needed because the context's options are scoped, and it is disposed
             // before the routine backup below.
-            using (var scope = app.Services.CreateScope())
+            using (var scope = appServices.CreateScope())
             {
                 var services = scope.ServiceProvider;
 
@@ -240,15 +260,13 @@ public static class MauiProgram
             // An unflagged backup is made on every successful start, after the scope's context is
             // disposed.
             backupService.CreateBackup(false);
-        }
         
         Serilog.Log.Logger.Information("AccuFIT PC Software Version " + App.GetVersionString());
         // This runs after the database steps, so a migration exit leaves no system info in the
         // log.
         SystemInfo.LogSystemInfo(Serilog.Log.Logger);
-        
-        return app;
-    }   
+        return true;
+    }
 }
 
 /// <summary>

@@ -49,6 +49,7 @@ namespace Domain.Entities
         public string? ExternalId { get; set; }
         public bool N95Enabled { get; set; }
         public string? Notes { get; set; }
+        public ResultStatus? ResultStatus { get; set; }
 
         /// <summary>
         /// Read-only list: exercises are added to the collection, never replaced by assignment.

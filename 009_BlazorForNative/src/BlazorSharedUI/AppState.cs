@@ -16,15 +16,10 @@ using System.Drawing.Imaging;
 using System.Drawing.Printing;
 using System.IO.Compression;
 using System.Security.Policy;
-using CommunityToolkit.Maui.Core;
-using DeviceSimulatorClient;
-using EULASigningModal;
 using FileResponse = Api.Client.FileResponse;
 using File = System.IO.File;
 using System.Linq;
 
-using Domain.Constants;
-using FEMA_DEVICE_CONTROL.Logs;
 using Microsoft.Extensions.Configuration;
 using SkiaSharp;
 using PDFtoImage;

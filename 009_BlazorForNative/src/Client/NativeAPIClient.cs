@@ -13,6 +13,7 @@ using Microsoft.Extensions.DependencyInjection;
 using SharedLib.Import;
 using FitTestModel = Api.Client.FitTestModel;
 using FitTestReportModel = Api.Client.FitTestReportModel;
+using ExternalPerson = Api.Client.ExternalPerson;
 
 namespace BlazorForNative.Client;
 
@@ -2145,7 +2146,7 @@ public class NativeAPIClient(
         {
             case ImportService.ImportResult.Success:
                 return mapResult;
-            case ImportService.ImportResult.PeopleAlreadyExist:
+            case ImportService.ImportResult.DuplicatePerson:
                 throw new Exception("One or more people in the file already exist in the database");
             case ImportService.ImportResult.ProtocolNotFound:
                 throw new Exception("Found fit test with unknown protocol in the file");
@@ -2155,9 +2156,9 @@ public class NativeAPIClient(
                 throw new Exception("Found fit test with unknown respirator model in the file");
             case ImportService.ImportResult.PersonNotFound:
                 throw new Exception("Found fit test with unknown person in the file");
-            case ImportService.ImportResult.SqlError:
+            case ImportService.ImportResult.DatabaseError:
                 throw new Exception("A database error occured.");
-            case ImportService.ImportResult.NoData:
+            case ImportService.ImportResult.EmptyData:
                 throw new Exception("No data was found in the file.");
             // Any result value not listed, including one added to the enum later, is reported as
             // an invalid file.
@@ -2294,13 +2295,13 @@ public class NativeAPIClient(
         return result switch
         {
             ImportService.ImportResult.Success => native_result,
-            ImportService.ImportResult.PeopleAlreadyExist => new ImportResultModel { Result = ImportResult.PeopleAlreadyExist},
+            ImportService.ImportResult.DuplicatePerson => new ImportResultModel { Result = ImportResult.PeopleAlreadyExist},
             ImportService.ImportResult.ProtocolNotFound => new ImportResultModel { Result = ImportResult.ProtocolNotFound},
             ImportService.ImportResult.DeviceNotFound => new ImportResultModel { Result = ImportResult.DeviceNotFound},
             ImportService.ImportResult.RespiratorNotFound => new ImportResultModel { Result = ImportResult.RespiratorNotFound},
             ImportService.ImportResult.PersonNotFound => new ImportResultModel { Result = ImportResult.PersonNotFound},
-            ImportService.ImportResult.SqlError => new ImportResultModel { Result = ImportResult.SqlError},
-            ImportService.ImportResult.NoData => new ImportResultModel { Result = ImportResult.NoData},
+            ImportService.ImportResult.DatabaseError => new ImportResultModel { Result = ImportResult.SqlError},
+            ImportService.ImportResult.EmptyData => new ImportResultModel { Result = ImportResult.NoData},
             _ => new ImportResultModel { Result = ImportResult.SqlError },
         };
     }

@@ -299,6 +299,9 @@ namespace Domain.Migrations.SQLite
                     b.Property<int>("RespiratorId")
                         .HasColumnType("INTEGER");
 
+                    b.Property<int?>("ResultStatus")
+                        .HasColumnType("INTEGER");
+
                     b.Property<int?>("_tenantId")
                         .HasColumnType("INTEGER");
 

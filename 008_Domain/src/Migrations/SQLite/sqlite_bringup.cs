@@ -663,6 +663,7 @@ namespace Domain.Migrations.SQLite
                     ExternalId = table.Column<string>(type: "TEXT", nullable: true),
                     N95Enabled = table.Column<bool>(type: "INTEGER", nullable: false),
                     Notes = table.Column<string>(type: "TEXT", nullable: true),
+                    ResultStatus = table.Column<int>(type: "INTEGER", nullable: true),
                     _tenantId = table.Column<int>(type: "INTEGER", nullable: true),
                     CreatedDate = table.Column<DateTimeOffset>(type: "TEXT", nullable: false),
                     LastModifiedDate = table.Column<DateTimeOffset>(type: "TEXT", nullable: true),

@@ -17,7 +17,7 @@ namespace Domain.Models.FitTest
         public ComfortCompetency? ComfortCompetency { get; set; }
         public ComfortValidation? ComfortValidation { get; set; }
         public string? MaskSize { get; set; }
-        public DateTime ExamDate { get; set; }
+        public DateTimeOffset ExamDate { get; set; }
         public double AverageAmbient { get; set; }
         public double OverallFitFactor { get; set; }
         public bool N95Enabled { get; set; }

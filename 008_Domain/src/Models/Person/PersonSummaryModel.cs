@@ -25,6 +25,8 @@ namespace Domain.Models.Person
             OutOfDate
         }
         
+        public PersonSummaryModel(){}
+
         /// <summary>
         /// A null or empty test list leaves LastTest and NextDue null and sets Status to NotTested.
         /// </summary>

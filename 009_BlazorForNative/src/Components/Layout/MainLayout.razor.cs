@@ -1,7 +1,6 @@
 using Blazor.AdminLte;
 using BlazorSharedUI;
 using BlazorSharedUI.Shared;
-using Domain.Enums;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Components.Rendering;

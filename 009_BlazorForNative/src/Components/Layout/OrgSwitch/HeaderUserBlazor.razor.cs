@@ -1,6 +1,5 @@
 using Api.Client.Factories;
 using BlazorSharedUI;
-using BlazorSharedUI.Extensions;
 using Blazored.LocalStorage;
 using Blazored.Modal;
 using Blazored.Modal.Services;
