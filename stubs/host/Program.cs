@@ -28,6 +28,7 @@ using (var settings = typeof(MauiProgram).Assembly.GetManifestResourceStream("Bl
     builder.Configuration.AddJsonStream(settings);
 var url = "http://127.0.0.1:" + (builder.Configuration["Host:Port"] ?? "5080");
 builder.WebHost.UseUrls(url);
+builder.WebHost.UseStaticWebAssets();
 MauiProgram.AddProgramServices(builder.Services, builder.Configuration);
 builder.Services.AddRazorComponents().AddInteractiveServerComponents();
 
