@@ -39,6 +39,7 @@ if (!MauiProgram.StartData(app.Services, builder.Configuration))
     return 111;
 }
 app.UseStaticFiles(new StaticFileOptions { FileProvider = new Microsoft.Extensions.FileProviders.PhysicalFileProvider(Metadata("WebRoot")) });
+app.UseRouting();
 app.MapStaticAssets();
 app.UseAntiforgery();
 app.MapRazorComponents<Host.HostPage>().AddInteractiveServerRenderMode();
