@@ -26,6 +26,8 @@ Directory.CreateDirectory(Path.Combine(home, "Documents"));
 var builder = WebApplication.CreateBuilder(args);
 using (var settings = typeof(MauiProgram).Assembly.GetManifestResourceStream("BlazorForNative.appsettings.json")!)
     builder.Configuration.AddJsonStream(settings);
+// Settings given on the command line (--Section:Key=value) win over the embedded ones.
+builder.Configuration.AddCommandLine(args);
 var url = "http://127.0.0.1:" + (builder.Configuration["Host:Port"] ?? "5080");
 builder.WebHost.UseUrls(url);
 builder.WebHost.UseStaticWebAssets();

@@ -1,29 +1,14 @@
 using Api.Client.Factories;
-using Blazored.LocalStorage;
-using BlazorForNative;
 using BlazorSharedUI;
 using Bunit;
-using Microsoft.AspNetCore.Components;
-using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using static Host.Tests.ProgramUi;
 
 namespace Host.Tests;
 
 [Collection("program")]
 public class FirstRunTests
 {
-    /// <summary>The UI opened at its start address, as the web view or the browser opens it (a reload is another render).</summary>
-    static (BunitContext Ui, IRenderedComponent<Routes> Page, NavigationManager Nav) Open(IServiceProvider app, ILocalStorageService storage)
-    {
-        var ui = new BunitContext();
-        var services = app.CreateScope().ServiceProvider;
-        ui.JSInterop.Mode = JSRuntimeMode.Loose;
-        ui.Services.AddScoped<IAppState>(s => new AppState(services.GetRequiredService<BaseClientFactory>(), storage,
-            s.GetRequiredService<NavigationManager>(), services.GetRequiredService<IConfiguration>()));
-        ui.Services.AddFallbackServiceProvider(services);
-        return (ui, ui.Render<Routes>(), ui.Services.GetRequiredService<NavigationManager>());
-    }
-
     [Fact]
     public async Task FirstRunAsksForAnOperatorThenShowsTheDashboardAndKeepsTheOperator()
     {

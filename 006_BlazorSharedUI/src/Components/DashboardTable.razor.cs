@@ -769,7 +769,7 @@ namespace BlazorSharedUI.Components
                 {
                     id = item.Id,
                     Name = $"{item.PersonFirstName} {item.PersonLastName}",
-                    EmployeeID = item.PersonIdNumber.ToString(),
+                    EmployeeID = item.PersonIdNumber?.ToString() ?? "",
                     Company = item.CompanyName,
                     TestDate = item.ExamDate.ToLocalTime(),
                     Result = item.OverallFitFactor >= item.RespiratorFitFactorPassLevel,

@@ -83,6 +83,7 @@ public partial class ImportDataComponent : ComponentBase
 		{
 			case ".json":
 			case ".mfdb":
+			case ".csv":
 				{
 					return true;
 				}

@@ -382,33 +382,33 @@ namespace BlazorSharedUI.Components
 
         private void SplitResults(){
             // Each Valid* dictionary must contain the keys this method reads, or the indexer
-            // throws. Fit tests, protocols and validation checks use only the Success entry, while
-            // people and respirators also take in Confirmed ones.
-            NewFitTests = ImportResults.ValidTests[ImportResult.Success];
+            // throws. Fit tests, protocols and validation checks use only the RecordCreated entry,
+            // while people and respirators also take in Confirmed (RecordUpdated) ones.
+            NewFitTests = ImportResults.ValidTests[ImportResult.RecordCreated];
             // The Updated lists are always empty here, so each category shows only its "new"
             // subsection and each count equals the new count.
             UpdatedFitTests = new List<FitTestReportModel>();
             NumberOfFitTests += NewFitTests.Count();
             NumberOfFitTests += UpdatedFitTests.Count();
 
-            NewPeople = ImportResults.ValidPeople[ImportResult.Success];
-            // Confirmed people are listed together with new people. For example, 3 Success and 2
-            // Confirmed entries give NumberOfPeople = 5.
+            NewPeople = ImportResults.ValidPeople[ImportResult.RecordCreated];
+            // Confirmed people are listed together with new people. For example, 3 RecordCreated and
+            // 2 Confirmed entries give NumberOfPeople = 5.
             NewPeople = NewPeople.Concat(ImportResults.ValidPeople[ImportResult.Confirmed]).ToList();
             UpdatedPeople = new List<PersonSummaryModel>();
             NumberOfPeople = NewPeople.Count() + UpdatedPeople.Count();
 
-            NewRespirators = ImportResults.ValidRespirators[ImportResult.Success];
+            NewRespirators = ImportResults.ValidRespirators[ImportResult.RecordCreated];
             NewRespirators = NewRespirators.Concat(ImportResults.ValidRespirators[ImportResult.Confirmed]).ToList() ;
 
             UpdatedRespirators = new List<SelectRespiratorModel>();
             NumberOfRespirators = NewRespirators.Count() + UpdatedRespirators.Count();
 
-            NewProtocols = ImportResults.ValidProtocols[ImportResult.Success];
+            NewProtocols = ImportResults.ValidProtocols[ImportResult.RecordCreated];
             UpdatedProtocols = new List<ProtocolModel>();
             NumberOfProtocols = NewProtocols.Count() + UpdatedProtocols.Count();
 
-            NewValidations = ImportResults.ValidValidationChecks[ImportResult.Success];
+            NewValidations = ImportResults.ValidValidationChecks[ImportResult.RecordCreated];
             UpdatedValidations = new List<ValidationCheckModel>();
             NumberOfValidations = NewValidations.Count() + UpdatedValidations.Count();
         }

@@ -153,6 +153,11 @@ public class RespiratorsTable : ComponentBase
         // container, which keeps the spacing above the table.
         if (!isImporting)
         {
+            builder.OpenElement(144, "button");
+            builder.AddAttribute(145, "class", "exo-700 btn btn-melnelix-secondary mr-3");
+            builder.AddAttribute(146, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnShowArhivedRespiratorsClicked));
+            builder.AddContent(147, Loc["ShowArchivedRespirators"].Value);
+            builder.CloseElement();
             builder.OpenElement(4, "button");
             builder.AddAttribute(5, "class", "exo-700 btn btn-melnelix-secondary mr-3");
             builder.AddAttribute(6, "style", "min-width: 5rem;");

@@ -37,6 +37,7 @@ namespace Domain.Services
                 customField.MinValue = field.MinValue;
                 customField.MaxValue = field.MaxValue;
                 customField.UserEditable = field.UserEditable;
+                customField.CreatedDate = DateTimeOffset.Now;
                 DbContext.CustomFields.Add(customField);
                 // Saving here gives the new row its generated Id, which is then copied back onto
                 // the caller's model so the caller can see it.

@@ -962,11 +962,8 @@ namespace Domain.Services
 
                             var protocolModel = GetProtocolModelFromImportProtocol(fitTest);
                             // Protocols that are only referenced from fit tests are counted as new
-                            // too.
-                            if (await HandleProtocolValidation(importResult, tenantId, orgId, protocolModel, protocolsSeen, ct))
-                            {
-                                importResult.ValidProtocols[ImportResult.RecordCreated].Add(protocolModel);
-                            }
+                            // too; HandleProtocolValidation lists them.
+                            await HandleProtocolValidation(importResult, tenantId, orgId, protocolModel, protocolsSeen, ct);
                             // The key is recorded so the same protocol in later tests is not
                             // counted again.
                             protocolsSeen.Add(GetProtocolKey(fitTest));

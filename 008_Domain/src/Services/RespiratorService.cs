@@ -127,7 +127,8 @@ namespace Domain.Services
                 ManufacturerId = model.ManufacturerId,
                 ImageFileId = model.ImageFileId,
                 _tenantId = model._tenantId,
-                ParentId = model.ParentId
+                ParentId = model.ParentId,
+                ApprovalNIOSH = model.ApprovalNIOSH
             };
             var result = await CreateEntity(entity, ct);
             if (result != null)

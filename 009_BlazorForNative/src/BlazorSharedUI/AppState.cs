@@ -101,15 +101,16 @@ namespace BlazorSharedUI {
 		public async Task SetOperatorId(int operatorId) {
 			await LocalStorageService.SetItemAsync(operatorLocalStorageId, operatorId);
 			this.operatorId = operatorId.ToString();
+			BlazorForNative.Client.NativeAPIClient.OperatorId = operatorId;
 			CallOperatorIdUpdated();
 		}
 
 		public async Task<int?> GetOperatorId() {
 			var optId = await LocalStorageService.GetItemAsync<string>(operatorLocalStorageId);
 			if (optId != null && int.TryParse(optId, out int id)) {
-				return id;
+				return BlazorForNative.Client.NativeAPIClient.OperatorId = id;
 			}
-			return null;
+			return BlazorForNative.Client.NativeAPIClient.OperatorId = null;
 		}
 
 		public async Task ClearOperatorInfo() {

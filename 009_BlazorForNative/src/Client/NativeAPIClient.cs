@@ -497,11 +497,21 @@ public class NativeAPIClient(
     }
 
     /// <summary>
-    /// Signature upload is not supported natively. The non-token overload forwards here and throws.
+    /// The operator AppState last set or read (its stored operator id). The native program has no
+    /// signed-in user: the signature it uploads is the current operator's.
     /// </summary>
-    Task<int> IClient.File_UploadSignatureFileAsync(FileParameter file, string name, CancellationToken cancellationToken)
+    public static int? OperatorId { get; set; }
+
+    /// <summary>
+    /// The signature is stored and attached to the current operator, whose signature the reports
+    /// show. Like the logo, it is stored under the name argument.
+    /// </summary>
+    async Task<int> IClient.File_UploadSignatureFileAsync(FileParameter file, string name, CancellationToken cancellationToken)
     {
-        throw new NotImplementedException();
+        var stream = new MemoryStream();
+        await file.Data.CopyToAsync(stream);
+        return await fileService.UploadSignatureFile(OperatorId.GetValueOrDefault(),
+            new Domain.Services.FileService.FileUploadModel { FileName = name, FileType = file.ContentType, FileStoreId = 1, FileStream = stream });
     }
 
     Task<int> IClient.File_UploadLogoFileAsync(FileParameter file, string name)
@@ -1413,7 +1423,7 @@ public class NativeAPIClient(
         var result = await respiratorService.CreateFromModel(domainModel, ct);
         if (result == null)
         {
-            throw new Exception("Respirator could not be created. It's likely a duplicate of an existing respirator");
+            throw new SwaggerException("Respirator could not be created. It's likely a duplicate of an existing respirator", 400, null, null, null);
         }
 
         return result.GetValueOrDefault();
@@ -2122,20 +2132,7 @@ public class NativeAPIClient(
     async Task<ImportResultModel> IClient.Import_ImportDBFileAsync(FileParameter fileParameter, string name,
         CancellationToken ct)
     {
-        var mStream = new MemoryStream();
-
-        //This data is a stream, which is problematic because the object will be disposed before it's read on the other end
-        await fileParameter.Data.CopyToAsync(mStream);
-
-        var mFile = new ImportFile
-        {
-            Name = name,
-            Content = mStream,
-            ContentType = fileParameter.ContentType,
-            FileType = Path.GetExtension(fileParameter.FileName)
-        };
-
-        var result = await importService.ImportFile(getOrgId(), mFile, ct);
+        var result = await importService.ImportFile(getOrgId(), await ToImportFile(fileParameter, name), ct);
 
         //Use the result to determine which exception to throw
         var importResult = result.Result;
@@ -2243,17 +2240,39 @@ public class NativeAPIClient(
         return GetImportRequestResult(importResult, mapResult);
     }
 
-    /// <summary>
-    /// Dry-run import of an uploaded file is not supported natively, and both overloads throw.
-    /// </summary>
     Task<ImportResultModel> IClient.Import_TryImportDBFileAsync(FileParameter file, string name)
     {
-        throw new NotImplementedException();
+        return ((IClient)this).Import_TryImportDBFileAsync(file, name, CancellationToken.None);
     }
 
-    Task<ImportResultModel> IClient.Import_TryImportDBFileAsync(FileParameter file, string name, CancellationToken cancellationToken)
+    /// <summary>
+    /// Validates an uploaded file for the current organization without applying it, through
+    /// ValidateFile. The result is shaped the same way as Import_TryImportMfdbAsync.
+    /// </summary>
+    async Task<ImportResultModel> IClient.Import_TryImportDBFileAsync(FileParameter file, string name, CancellationToken ct)
     {
-        throw new NotImplementedException();
+        var result = await importService.ValidateFile(getOrgId(), await ToImportFile(file, name), ct);
+
+        return GetImportRequestResult(result.Result, mapper.Map<ImportResultModel>(result));
+    }
+
+    /// <summary>
+    /// The uploaded file as the importers read it, its type taken from the file name's extension.
+    /// </summary>
+    private static async Task<ImportFile> ToImportFile(FileParameter fileParameter, string name)
+    {
+        var mStream = new MemoryStream();
+
+        //This data is a stream, which is problematic because the object will be disposed before it's read on the other end
+        await fileParameter.Data.CopyToAsync(mStream);
+
+        return new ImportFile
+        {
+            Name = name,
+            Content = mStream,
+            ContentType = fileParameter.ContentType,
+            FileType = Path.GetExtension(fileParameter.FileName)
+        };
     }
 
     Task<FileResponse> IClient.Import_ExportDataAsMfdbAsync(ExportDataModel model)

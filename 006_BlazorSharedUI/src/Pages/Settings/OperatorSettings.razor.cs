@@ -187,6 +187,39 @@ namespace BlazorSharedUI.Pages.Settings
 
 			builder.CloseElement();
 			builder.CloseElement();
+
+			// The chosen operator's signature, which the reports show when the organization includes it.
+			builder.OpenElement(90, "div");
+			builder.AddAttribute(91, "class", "form-group mt-3");
+			builder.OpenElement(92, "label");
+			builder.AddAttribute(93, "class", "text-melnelix-black exo-600 font-size-12");
+			builder.AddAttribute(94, "for", "signature-input");
+			builder.AddContent(95, Loc["Signature"].Value);
+			builder.CloseElement();
+			builder.OpenComponent<InputFile>(96);
+			builder.AddAttribute(97, "hidden", (object)true);
+			builder.AddAttribute(98, "accept", (object)"image/*");
+			builder.AddAttribute(99, "id", (object)"signature-input");
+			builder.AddAttribute(100, "OnChange", EventCallback.Factory.Create<InputFileChangeEventArgs>(this, LoadSignaturePreview));
+			builder.CloseComponent();
+			builder.OpenElement(101, "div");
+			if (operatorChosen.SignatureId.HasValue)
+			{
+				builder.OpenElement(102, "img");
+				builder.AddAttribute(103, "id", "signature-preview");
+				builder.AddAttribute(104, "src", AppState.GetImageUrl(operatorChosen.SignatureId.Value));
+				builder.AddAttribute(105, "class", "radius-8");
+				builder.AddAttribute(106, "style", $"width: {SignatureSrcWidth}px; height: {SignatureSrcHeight}px");
+				builder.CloseElement();
+			}
+			builder.OpenElement(107, "button");
+			builder.AddAttribute(108, "onclick", "document.querySelector('#signature-input').click()");
+			builder.AddAttribute(109, "class", "exo-700 btn btn-melnelix-secondary ml-2");
+			builder.AddContent(110, SharedLoc["Change"].Value);
+			builder.CloseElement();
+			builder.CloseElement();
+			builder.CloseElement();
+
 			builder.CloseElement();
 			builder.CloseElement();
 			builder.CloseElement();
@@ -369,6 +402,7 @@ namespace BlazorSharedUI.Pages.Settings
 					// Stores the returned signature id on the AppState user model itself, so other
 					// readers of CurrentUserInfoModel see the new id.
 					oldUserInfoModel.SignatureId = result;
+					operatorChosen.SignatureId = result;
 				}
 
 
