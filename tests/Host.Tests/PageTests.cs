@@ -89,6 +89,10 @@ public class PageTests : IDisposable
         Fill("#firstName", "Carlos");
         Press("Save");
         PressIn("B" + tag, "fa-trash");
+        Press("Cancel");
+        Wait(() => Assert.Empty(page.FindAll(".blazored-modal")));
+        Assert.Contains("B" + tag, page.Markup);
+        PressIn("B" + tag, "fa-trash");
         Press("Delete");
         Wait(() => Assert.DoesNotContain("B" + tag, page.Markup));
         var csv = ui!.JSInterop.Setup<bool>("downloadCsv", _ => true);

@@ -14,7 +14,7 @@ namespace BlazorSharedUI {
 	/// The state half of AppState: the services it uses, the user, organization and operator, the
 	/// connected devices with the listener that network devices connect to, and the settings.
 	/// </summary>
-	public partial class AppState
+	public partial class AppState : IDisposable
 	{
 		private const string operatorLocalStorageId = "operatorId";
 		private const string fitTestSettings = "fitTestSettings";
@@ -41,14 +41,36 @@ namespace BlazorSharedUI {
 			LocalFileStorageDirectory = Environment.ExpandEnvironmentVariables(configuration["UploadedFileStorage:Path"] ?? "");
 			SimulatedDevice.SimulatorUrl = configuration["Devices:SimulatorUrl"] ?? SimulatedDevice.SimulatorUrl;
 			DebugDeviceClient = new DeviceSimulator.Api.Client(SimulatedDevice.SimulatorUrl, new HttpClient());
-			// Network devices connect to this listener; while another AppState holds the port,
-			// this one accepts none.
+			// Network devices connect to this listener; while another AppState (an earlier window
+			// not yet closed) holds the port, this one waits for it to let go.
 			TcpListener = new TcpListener(IPAddress.Any, int.Parse(configuration["Devices:NetworkListenerPort"] ?? "5050"));
-			try {
-				TcpListener.Start();
-				_ = Task.Run(TcpAcceptLoop);
-			}
-			catch (SocketException) {
+			_ = Task.Run(async () => {
+				while (!disposed) {
+					try {
+						TcpListener.Start();
+						await TcpAcceptLoop();
+					}
+					catch (SocketException) {
+						await Task.Delay(1000);
+					}
+				}
+			});
+		}
+
+		private bool disposed;
+
+		/// <summary>
+		/// The window is closed (in a browser, also reloaded): the port is let go and the network
+		/// devices with it, so they join the next window's listener. After CleanupBeforeReload the
+		/// listener is stopped already and the devices belong to the next window.
+		/// </summary>
+		public void Dispose() {
+			disposed = true;
+			if (TcpListener.Server.IsBound) {
+				TcpListener.Stop();
+				foreach (var device in ConnectedDevices.Where(d => d.GetInfo().ConnectionType == DeviceConnectionType.Network)) {
+					_ = device.Disconnect();
+				}
 			}
 		}
 
