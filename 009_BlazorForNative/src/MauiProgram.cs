@@ -128,6 +128,8 @@ public static class MauiProgram
         services.AddTransient<BaseClientFactory, BlazorForNative.Client.NativeAPIClientFactory>();
         services.AddBlazoredLocalStorage();
         services.AddBlazoredModal();
+        // ValidationSettingsModal is injected with an HttpClient.
+        services.AddScoped(_ => new HttpClient());
         services.AddAdminLte();
         services.AddLocalization(options => options.ResourcesPath = "Resources");
         services.Configure<FileServiceOptions>(configuration.GetSection("UploadedFileStorage"));

@@ -45,15 +45,16 @@ namespace BlazorSharedUI {
 			// not yet closed) holds the port, this one waits for it to let go.
 			TcpListener = new TcpListener(IPAddress.Any, int.Parse(configuration["Devices:NetworkListenerPort"] ?? "5050"));
 			_ = Task.Run(async () => {
-				while (!disposed) {
+				while (true) {
 					try {
 						TcpListener.Start();
-						await TcpAcceptLoop();
+						break;
 					}
-					catch (SocketException) {
+					catch (SocketException) when (!disposed) {
 						await Task.Delay(1000);
 					}
 				}
+				await TcpAcceptLoop();
 			});
 		}
 

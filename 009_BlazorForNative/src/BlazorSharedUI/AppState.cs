@@ -37,7 +37,8 @@ namespace BlazorSharedUI {
 			var dev = new SerialDevice(new TcpSerialHandler(client));
 			await dev.Connect();
 			await Task.Delay(20000);
-			if (await dev.ReadInfo()) {
+			// A window closed meanwhile lets the device go to the next window's listener.
+			if (!disposed && await dev.ReadInfo()) {
 				await PopulateDeviceId(dev);
 				ConnectedDevices.Add(dev);
 
@@ -137,7 +138,8 @@ namespace BlazorSharedUI {
 	
 			HashSet<Device> devicesToRemove = new HashSet<Device>();
 			foreach(var device in ConnectedDevices) {
-				if(device.GetInfo().ConnectionType == DeviceConnectionType.FEMA_MELNELIX_NETWORK) {
+				// InitDevices finds the simulator's devices and the USB ports again; network devices stay.
+				if(device.GetInfo().ConnectionType is DeviceConnectionType.FEMA_MELNELIX_NETWORK or DeviceConnectionType.Simulator or DeviceConnectionType.Serial) {
 					await device.Disconnect();
 					devicesToRemove.Add(device);
 				}
@@ -595,7 +597,10 @@ namespace BlazorSharedUI {
 		}
 
 		public List<string> GetConnectedPrinters() {
-
+			// Printers are looked up through Windows; elsewhere there are none to choose from.
+			if (!System.OperatingSystem.IsWindows()) {
+				return new List<string>();
+			}
 			return PrinterSettings.InstalledPrinters.Cast<string>().ToList();
 
 		}
