@@ -11,8 +11,7 @@ public class BackupTests
         using var db = new TestDatabase().Start();
         int Archives() => Directory.GetFiles(db.ZipDir, "Archive*.zip").Length;
 
-        // The start's backup after seeding, then one with nothing changed since.
-        db.Backup.CreateBackup(false);
+        // The start backs up after seeding; a backup with nothing changed since adds none.
         int afterStart = Archives();
         db.Backup.CreateBackup(false);
         Assert.Equal(afterStart, Archives());

@@ -1,20 +1,16 @@
-using AutoMapper;
+using BlazorForNative;
 using Domain;
-using Domain.Mappers;
-using Domain.Seed;
 using Domain.Services;
-using Domain.Services.EmailService;
-using Domain.Services.FileService;
 using Microsoft.Data.Sqlite;
-using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Domain.Tests;
 
 /// <summary>
-/// A temporary data folder with the services registered as the program's start registers them
-/// (009 MauiProgram.cs), and its database migrated and seeded the way the start does it.
+/// A temporary data folder with the services the program's start registers (009
+/// MauiProgram.AddProgramServices), and its database migrated and seeded by the start's own steps
+/// (MauiProgram.StartData).
 /// </summary>
 public sealed class TestDatabase : IDisposable
 {
@@ -45,46 +41,18 @@ public sealed class TestDatabase : IDisposable
 
         var services = new ServiceCollection();
         services.AddSingleton(Configuration);
-        services.Configure<FileServiceOptions>(Configuration.GetSection("UploadedFileStorage"));
-        services.AddTransient<IFileService, LocalFileStorageService>();
-        services.AddDbContext<MelnelixBaseDbContext, SQLiteDbContext>(ServiceLifetime.Transient, ServiceLifetime.Scoped);
-        services.AddTransient<PersonService>();
-        services.AddTransient<CustomFieldService>();
-        services.AddTransient<ProtocolService>();
-        services.AddTransient<RenneRixService>();
-        services.AddTransient<RespiratorService>();
-        services.AddTransient<FitTestService>();
-        services.AddTransient<OrganizationService>();
-        services.AddTransient<ValidationCheckService>();
-        services.AddTransient<ImportService>();
-        services.AddTransient<UserService>();
-        services.AddTransient<PdfService>();
-        services.AddTransient<TenantService>();
-        services.AddTransient<IntegrationService>();
-        services.AddTransient<InviteLinkService>();
-        services.AddTransient<RegionService>();
-        services.Configure<EmailOptions>(Configuration.GetSection("Email"));
-        services.AddTransient<IEmailService, DummyEmailService>();
-        services.AddSingleton<Mapper>(new Mapper(MapperInitialization.Initialize()));
+        MauiProgram.AddProgramServices(services, Configuration);
         Services = services.BuildServiceProvider();
         Backup = new BackupService(Configuration);
     }
 
     /// <summary>
-    /// The start's database steps: migrate when migrations are pending, seed, fix the
-    /// manufacturers' tenant.
+    /// The start's data steps: migrate when migrations are pending, seed, fix the manufacturers'
+    /// tenant, back up.
     /// </summary>
     public TestDatabase Start()
     {
-        using var scope = Services.CreateScope();
-        var dbContext = scope.ServiceProvider.GetRequiredService<MelnelixBaseDbContext>();
-        if (dbContext.Database.GetPendingMigrations().Any())
-        {
-            dbContext.Database.Migrate();
-            Backup.CreateBackup(true);
-        }
-        SeedDatabase.Seed(dbContext, false).Wait();
-        new RespiratorService(dbContext, scope.ServiceProvider.GetRequiredService<Mapper>()).UpdateManufacturersTenantId();
+        Assert.True(MauiProgram.StartData(Services, Configuration));
         return this;
     }
 
