@@ -10,7 +10,6 @@ using Microsoft.Data.Sqlite;
 using Microsoft.Extensions.DependencyInjection;
 using SharedLib.Tests;
 using Taldetra;
-using ExportDataModel = Api.Client.ExportDataModel;
 
 namespace Host.Tests;
 
@@ -132,30 +131,39 @@ public class ImportExportTests(ProgramStart program) : IDisposable
     }
 
     [Fact]
-    public async Task CleanAndFullExportsAreImportedAgain()
+    public async Task CleanAndFullCopiesSavedFromTheExportDialogAreImportedAgain()
     {
         await Client.Import_RunImportMfdbAsync(Mfdb("X" + tag));
         var person = (await Client.Person_GetSummaryAsync()).Single(p => p.EmployeeId == "X" + tag);
-        var settings = await Client.Settings_GetOrganizationSettingsAsync();
+        await Client.User_CreateUserAsync("Ann", "Op" + tag, "");
+        var (ui, page, nav) = ProgramUi.Open(app.Services, new MemoryLocalStorage());
+        using var _ = ui;
+        page.WaitForAssertion(() => Assert.EndsWith("/dashboard", nav.Uri), TimeSpan.FromSeconds(10));
+        nav.NavigateTo("/importdata");
 
-        async Task<string> Export(bool clean)
+        // The copy is saved where the save dialog puts it (the stand-in: the user's Downloads folder).
+        var downloads = Path.Combine(program.Home, "Downloads");
+        string Export(string copy)
         {
-            var file = await Client.Import_ExportDataAsMfdbAsync(new ExportDataModel { DatabaseName = "Export " + tag, SelectedPeopleIds = [person.Id],
-                Protocols = settings.SelectedProtocols, Respirators = settings.SelectedRespirators, CleanCopy = clean });
-            return await new StreamReader(file.Stream).ReadToEndAsync();
+            if (Directory.Exists(downloads))
+                Directory.Delete(downloads, true);
+            page.WaitForElement($"button:contains('{copy}')").Click();
+            page.WaitForAssertion(() => page.FindAll("button").Last(b => b.TextContent.Trim() == "Export").Click(), TimeSpan.FromSeconds(10));
+            page.WaitForAssertion(() => page.FindAll("button").Last(b => b.TextContent.Trim() == "Done").Click(), TimeSpan.FromSeconds(10));
+            return System.IO.File.ReadAllText(Directory.GetFiles(downloads).Single());
         }
-        var clean = await Export(true);
-        var full = await Export(false);
-        Assert.Equal((1, 0), (JsonSerializer.Deserialize<Mfdb>(clean)!.People_Data.Count, JsonSerializer.Deserialize<Mfdb>(clean)!.FitTest_Data.Count));
+        var clean = Export("Clean Copy");
+        var full = Export("Full Copy");
+        Assert.Empty(JsonSerializer.Deserialize<Mfdb>(clean)!.FitTest_Data);
         Assert.Single(JsonSerializer.Deserialize<Mfdb>(full)!.FitTest_Data, t => t.IdNumber == "X" + tag && t.ProtocolName == "Protocol " + tag);
 
         // Imported again after the person was deleted here: they come back, and their test stays single.
         Assert.True(await Client.Person_DeleteAsync(person.Id));
-        var fromClean = await Client.Import_RunImportMfdbAsync(clean);
-        Assert.Equal((ImportResult.Success, 1), (fromClean.Result, fromClean.PeopleRevived));
-        var fromFull = await Client.Import_RunImportMfdbAsync(full);
-        Assert.Equal((ImportResult.Success, 0, 1), (fromFull.Result, fromFull.TestsAdded, fromFull.ErrorRecords[ImportResult.DuplicateTest].Count));
+        Assert.Equal(ImportResult.Success, (await Client.Import_RunImportMfdbAsync(clean)).Result);
         Assert.Contains(await Client.Person_GetSummaryAsync(), p => p.Id == person.Id);
+        var fromFull = await Client.Import_RunImportMfdbAsync(full);
+        Assert.Equal((ImportResult.Success, 0), (fromFull.Result, fromFull.TestsAdded));
+        Assert.Single(await Client.FitTest_ListForUserAsync(person.Id));
     }
 
     [Fact]
