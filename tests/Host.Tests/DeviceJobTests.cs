@@ -13,6 +13,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using static Host.Tests.ProgramUi;
 
 namespace Host.Tests;
 
@@ -105,15 +106,10 @@ public class DeviceJobTests(ProgramStart program) : IDisposable
     {
         if ((await Client(app).User_GetAllUsersAsync()).Count == 0)
             await Client(app).User_CreateUserAsync("Ann", "Operator", "");
-        var (ui, page, nav) = ProgramUi.Open(app.Services, new MemoryLocalStorage());
+        var (ui, page, _) = ProgramUi.OpenAt(app.Services, new MemoryLocalStorage(), path);
         owned.Add(ui);
-        page.WaitForAssertion(() => Assert.EndsWith("/dashboard", nav.Uri), TimeSpan.FromSeconds(10));
-        nav.NavigateTo(path);
         return (ui, page);
     }
-
-    static void Press(IRenderedComponent<Routes> page, string text, int seconds = 10) => page.WaitForAssertion(() =>
-        page.FindAll("button, input[type=button]").Last(b => b.TextContent.Trim() == text || b.GetAttribute("value") == text).Click(), TimeSpan.FromSeconds(seconds));
 
     [Fact]
     public async Task SimulatorDeviceIsListedOnceAfterRefreshAndRegisteredBySerial()

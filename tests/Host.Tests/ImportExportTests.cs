@@ -65,10 +65,8 @@ public class ImportExportTests(ProgramStart program) : IDisposable
     public async Task AnMfdbChosenOnTheImportPageIsPreviewedThenImported()
     {
         await Client.User_CreateUserAsync("Ann", "Op" + tag, "");
-        var (ui, page, nav) = ProgramUi.Open(app.Services, new MemoryLocalStorage());
+        var (ui, page, _) = ProgramUi.OpenAt(app.Services, new MemoryLocalStorage(), "/importdata");
         using var _ = ui;
-        page.WaitForAssertion(() => Assert.EndsWith("/dashboard", nav.Uri), TimeSpan.FromSeconds(10));
-        nav.NavigateTo("/importdata");
         page.WaitForElement("button:contains('Begin Import')").Click();
         page.WaitForElement("#upload-file-input");
         // Once the file is checked the import moves on to its next step, which takes the file input away.
@@ -136,10 +134,8 @@ public class ImportExportTests(ProgramStart program) : IDisposable
         await Client.Import_RunImportMfdbAsync(Mfdb("X" + tag));
         var person = (await Client.Person_GetSummaryAsync()).Single(p => p.EmployeeId == "X" + tag);
         await Client.User_CreateUserAsync("Ann", "Op" + tag, "");
-        var (ui, page, nav) = ProgramUi.Open(app.Services, new MemoryLocalStorage());
+        var (ui, page, _) = ProgramUi.OpenAt(app.Services, new MemoryLocalStorage(), "/importdata");
         using var _ = ui;
-        page.WaitForAssertion(() => Assert.EndsWith("/dashboard", nav.Uri), TimeSpan.FromSeconds(10));
-        nav.NavigateTo("/importdata");
 
         // The copy is saved where the save dialog puts it (the stand-in: the user's Downloads folder).
         var downloads = Path.Combine(program.Home, "Downloads");

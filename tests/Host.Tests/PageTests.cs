@@ -49,18 +49,14 @@ public class PageTests : IDisposable
     void OpenAt(string path)
     {
         ui?.Dispose();
-        (ui, page, nav) = Open(app.Services, storage);
-        Wait(() => Assert.EndsWith("/dashboard", nav.Uri));
-        nav.NavigateTo(path);
+        (ui, page, nav) = ProgramUi.OpenAt(app.Services, storage, path);
         Wait(() => Assert.EndsWith(path, nav.Uri));
         NoErrorPage();
     }
 
     void NoErrorPage() => Assert.False(page.Markup.Contains("Something went wrong"), page.Markup);
 
-    /// <summary>Clicks the last button with this text or value: a modal's buttons come after the page's.</summary>
-    void Press(string text) => Wait(() => page.FindAll("button, input[type=button]")
-        .Last(b => b.TextContent.Trim() == text || b.GetAttribute("value") == text).Click());
+    void Press(string text) => ProgramUi.Press(page, text);
 
     IElement Row(string text) => page.FindAll("tr").Last(r => r.TextContent.Contains(text));
 
