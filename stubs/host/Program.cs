@@ -20,7 +20,9 @@ if (eula.ExitCode != 0 || !said.Contains("goes on"))
 // The Windows environment the settings name: the user's profile, roaming data and Documents folders.
 var home = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
 Environment.SetEnvironmentVariable("USERPROFILE", Environment.GetEnvironmentVariable("USERPROFILE") ?? home);
-Environment.SetEnvironmentVariable("APPDATA", Environment.GetEnvironmentVariable("APPDATA") ?? Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData));
+// Roaming data is made when absent (Linux answers "" for a missing ~/.config), as Windows always has it.
+var appData = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create);
+Environment.SetEnvironmentVariable("APPDATA", Environment.GetEnvironmentVariable("APPDATA") ?? appData);
 Directory.CreateDirectory(Path.Combine(home, "Documents"));
 
 var builder = WebApplication.CreateBuilder(args);

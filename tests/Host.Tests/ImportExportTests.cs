@@ -129,6 +129,38 @@ public class ImportExportTests(ProgramStart program) : IDisposable
     }
 
     [Fact]
+    public async Task Teldevia802xAnd803xAccessFilesGiveTheirPeopleAndFitTestWithItsDate()
+    {
+        // The files' respirator (under the seeded 3M) and protocol, added as the Respirators and Custom protocols pages add them.
+        var org = await Client.Organization_GetCurrentOrgInfoAsync();
+        var maker = (await Client.Respirator_ListManufacturersAsync()).First(m => m.Name == "3M").Id;
+        await Client.Respirator_CreateAsync(new RespiratorModel { _tenantId = org.TenantId, ManufacturerId = maker, Model = "6000", Style = "Half", Description = "", FitFactorPassLevel = 100 });
+        var protocolId = await Client.Protocol_CreateAsync(new ProtocolModel { Name = "OSHA", Algorithm = ProtocolAlgorithm.Type1,
+            TestingPeriod = 12, AmbientPurge = 4, AmbientSample = 5, MaskPurge = 11, Custom = true });
+        foreach (var exercise in new[] { "Normal Breathing", "Deep Breathing", "Head Side to Side" })
+            await Client.Protocol_CreateExerciseAsync(new ProtocolExerciseModel { Name = exercise, MaskSample = 60, ProtocolId = protocolId });
+
+        // The 802x file has Y/N flags and no Information table, the 803x file BOOLEAN flags and one.
+        foreach (var generation in new[] { "2", "3" })
+        {
+            var name = $"t80{generation}x.mdb";
+            var bytes = System.IO.File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "data", name));
+            var tried = await Client.Import_TryImportDBFileAsync(File(name, bytes), name);
+            Assert.Equal((ImportResult.Success, 2, 1), (tried.Result, tried.PeopleAdded, tried.TestsAdded));
+            var imported = await Client.Import_ImportDBFileAsync(File(name, bytes), name);
+
+            Assert.Equal((2, 1), (imported.PeopleAdded, imported.TestsAdded));
+            var people = await Client.Person_GetSummaryAsync();
+            Assert.Contains(people, p => p.EmployeeId == $"M002{generation}");
+            var test = (await Client.FitTest_ListForUserAsync(people.Single(p => p.EmployeeId == $"M001{generation}").Id)).Single();
+            Assert.Equal(new DateTime(2019, 3, 14, 9, 26, 53), test.ExamDate.DateTime);
+            Assert.Equal([151, 152, 153], test.Exercises.Select(e => e.FitFactor));
+        }
+        // The converter and the file's copies are kept in the home's roaming data folder, which the start made.
+        Assert.True(System.IO.File.Exists(Path.Combine(program.Home, ".config", "Melnelix", "access-export-0.2.0.jar")));
+    }
+
+    [Fact]
     public async Task CleanAndFullCopiesSavedFromTheExportDialogAreImportedAgain()
     {
         await Client.Import_RunImportMfdbAsync(Mfdb("X" + tag));

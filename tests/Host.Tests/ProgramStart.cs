@@ -24,12 +24,12 @@ public sealed class ProgramStart : IDisposable
         Assert.True(accept.ExitCode == 0, said);
     }
 
-    /// <summary>The user whose home this is, as Windows names their folders.</summary>
+    /// <summary>The user whose home this is, as Windows names their folders; the start finds their roaming data folder.</summary>
     void UseHome()
     {
         Environment.SetEnvironmentVariable("HOME", Home);
         Environment.SetEnvironmentVariable("USERPROFILE", Home);
-        Environment.SetEnvironmentVariable("APPDATA", Path.Combine(Home, ".config"));
+        Environment.SetEnvironmentVariable("APPDATA", null);
     }
 
     public WebApplicationFactory<Program> Start()
