@@ -46,6 +46,7 @@ namespace SharedLib.Import.Implementations.CSV
                 {
                     // Returning false stops CsvHelper from rethrowing the exception after a failed
                     // conversion.
+                    Errors.Add(new CsvError(1, readingException.Exception.Message, "Conversion failed"));
                     return false;
                 },
                 MissingFieldFound = args =>
@@ -64,6 +65,7 @@ namespace SharedLib.Import.Implementations.CSV
         public ImportedDataset Import(ImportFile file)
         {
             var result = new ImportedDataset();
+            Errors.Clear();
             // Header names are lowercased and trimmed before matching, so the Name attributes
             // below must be lowercase.
             var csv = new CsvReader(new StreamReader(file.Content), _csvConfiguration);
@@ -89,10 +91,10 @@ namespace SharedLib.Import.Implementations.CSV
             }
             catch (Exception ex)
             {
-
+                Errors.Add(new CsvError(1, ex.Message, "Import failed"));
             }
 
-            // Errors is shared across calls, so errors from earlier files remain in the list.
+            // Errors is cleared at the start of each call, so it holds only this file's errors.
             var issuesExit = Errors.Any();
             return result;
         }
