@@ -98,7 +98,7 @@ namespace SharedLib.Import.Implementations.TELDEVIA
               ExternalPersonId = fitTest.IdNumber,
               ExternalProtocolId = fitTest.ProtocolName ?? "",
               ExternalRespiratorId = fitTest.Manufacturer + "|||" + fitTest.Model,
-              ExamDate = (DateTimeOffset)fitTest.TestDate.GetValueOrDefault(),
+              ExamDate = fitTest.TestDate.HasValue ? (DateTimeOffset)fitTest.TestDate.Value : DateTimeOffset.MinValue,
               AverageAmbient = fitTest.AverageAmbient ?? 0,
               OverallFitFactor = fitTest.OverallFitFactor ?? 0,
               N95Enabled = fitTest.Class ?? false,
@@ -142,7 +142,7 @@ namespace SharedLib.Import.Implementations.TELDEVIA
               ExternalPersonId = fitTest.IdNumber,
               ExternalProtocolId = fitTest.ProtocolName ?? "",
               ExternalRespiratorId = fitTest.Manufacturer + "|||" + fitTest.Model,
-              ExamDate = (DateTimeOffset)fitTest.TestDate.GetValueOrDefault(),
+              ExamDate = fitTest.TestDate.HasValue ? (DateTimeOffset)fitTest.TestDate.Value : DateTimeOffset.MinValue,
               AverageAmbient = fitTest.AverageAmbient ?? 0,
               OverallFitFactor = fitTest.OverallFitFactor ?? 0,
               N95Enabled = fitTest.Class ?? false,
@@ -422,8 +422,9 @@ namespace SharedLib.Import.Implementations.TELDEVIA
                         };
       
         process.Start();
+        var errorTask = process.StandardError.ReadToEndAsync();
         var output = process.StandardOutput.ReadToEnd();
-        var error = process.StandardError.ReadToEnd();
+        var error = errorTask.Result;
         process.WaitForExit();
 
         if(!string.IsNullOrEmpty(error))
