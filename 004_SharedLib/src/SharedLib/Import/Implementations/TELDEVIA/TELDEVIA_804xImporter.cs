@@ -57,7 +57,7 @@ namespace SharedLib.Import.Implementations.TELDEVIA
             ExternalPersonId = fitTest.IdNumber,
             ExternalProtocolId = fitTest.ProtocolName ?? "",
             ExternalRespiratorId = fitTest.Manufacturer + "|||" + fitTest.Model,
-            ExamDate = (DateTimeOffset)fitTest.TestDate.GetValueOrDefault(),
+            ExamDate = fitTest.TestDate.HasValue ? (DateTimeOffset)fitTest.TestDate.Value : DateTimeOffset.MinValue,
             AverageAmbient = fitTest.AverageAmbient ?? 0,
             OverallFitFactor = fitTest.OverallFitFactor ?? 0,
             N95Enabled = fitTest.Class ?? false,
