@@ -95,6 +95,13 @@ namespace Api.Client
                 if (InvalidTests[v].Count() > 0)
                     return true;
             }
+            if (InvalidProtocols == null)
+                InvalidProtocols = new System.Collections.Generic.Dictionary<ImportResult, System.Collections.Generic.IList<ProtocolModel>>();
+            foreach (var v in InvalidProtocols.Keys)
+            {
+                if (InvalidProtocols[v].Count() > 0)
+                    return true;
+            }
             if (InvalidValidationChecks == null)
                 InvalidValidationChecks = new System.Collections.Generic.Dictionary<ImportResult, System.Collections.Generic.IList<ValidationCheckModel>>();
             foreach (var v in InvalidValidationChecks.Keys)
