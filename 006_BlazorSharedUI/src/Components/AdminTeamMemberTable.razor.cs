@@ -192,6 +192,7 @@ namespace BlazorSharedUI.Components
 		{
 			// Runs on every parameter change, so each new AllTableData costs one user-info round
 			// trip before the id is refreshed.
+			RefreshTableData();
 			currentuserid = (await ApiClient.User_UserInfoAsync()).Id;
 		}
 
@@ -262,8 +263,9 @@ namespace BlazorSharedUI.Components
 					{
 						await ApiClient.User_DeleteUserContextAsync(memberinfo.UserContextId);
 						// The table is rebuilt from AllTableData, which this component does not
-						// change, so the removed row stays until the parent supplies new data.
+						// change; the parent is told of the delete and supplies new data.
 						RefreshTableData();
+						await OnDeleteUserClicked.InvokeAsync();
 					}
 				}
 				else{

@@ -235,6 +235,7 @@ namespace BlazorSharedUI.Components
 		/// </summary>
 		protected override async Task OnParametersSetAsync()
 		{
+			RefreshTableData();
 			// User info is loaded first so the id and org id read below see populated state.
 			await this.AppState.GetUserInfoIfNull();
 
@@ -349,8 +350,8 @@ namespace BlazorSharedUI.Components
 						if (context.UserContextId != -1)
 						{
 							await ApiClient.User_DeleteUserContextAsync(context.UserContextId);
-							// The local list is refiltered, but AllTableData itself is not changed
-							// here, so the removed row stays until the parent passes new data.
+							// The removed member leaves AllTableData and the filtered list.
+							AllTableData.Remove(member);
 							RefreshTableData();
 						}
 					}

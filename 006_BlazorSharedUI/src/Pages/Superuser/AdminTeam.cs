@@ -73,6 +73,7 @@ namespace BlazorSharedUI.Pages.Superuser
             // re-renders after the callback finishes.
             builder.AddAttribute(8, "OnAddTeamMemberModalClicked", EventCallback.Factory.Create(this, new Func<Task>(OpenAddTeamMemberModal)));
             builder.AddAttribute(9, "AllTableData", Team);
+            builder.AddAttribute(9, "OnDeleteUserClicked", EventCallback.Factory.Create(this, new Func<Task>(OnParametersSetAsync)));
             builder.CloseComponent();
             builder.CloseElement();
             builder.AddMarkupContent(10, "\r\n    ");
