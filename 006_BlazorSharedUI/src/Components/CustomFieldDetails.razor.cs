@@ -68,10 +68,9 @@ namespace BlazorSharedUI.Components
                         builder.AddAttribute(12, "type", "text");
                         builder.AddAttribute(13, "class", "form-control radius-8");
                         builder.AddAttribute(14, "id", "text");
-                        // Inputs are locked only when both hold: edit mode is on and the field is
-                        // not user-editable. Outside edit mode every text and number field stays
-                        // enabled.
-                        builder.AddAttribute(15, "disabled", !field.UserEditable && isEditMode);
+                        // Inputs are locked outside edit mode, and in edit mode when the field is
+                        // not user-editable.
+                        builder.AddAttribute(15, "disabled", !isEditMode || !field.UserEditable);
                         builder.AddAttribute(16, "value", BindConverter.FormatValue(questionAnswerPair[field.Id].Item1.Value, (CultureInfo)null));
                         builder.AddAttribute(17, "onchange", EventCallback.Factory.CreateBinder(this,
                             value => questionAnswerPair[field.Id].Item1.Value = value,
@@ -115,7 +114,7 @@ namespace BlazorSharedUI.Components
                         builder.AddAttribute(38, "type", "number");
                         builder.AddAttribute(39, "class", "form-control radius-8");
                         builder.AddAttribute(40, "id", "number");
-                        builder.AddAttribute(41, "disabled", !field.UserEditable && isEditMode);
+                        builder.AddAttribute(41, "disabled", !isEditMode || !field.UserEditable);
                         builder.AddAttribute(42, "min", field.MinValue);
                         builder.AddAttribute(43, "max", field.MaxValue);
                         // Invariant culture keeps the number text independent of the browser's
@@ -163,8 +162,12 @@ namespace BlazorSharedUI.Components
                         builder.AddAttribute(62, "type", "datetime-local");
                         builder.AddAttribute(63, "id", "meeting-time");
                         builder.AddAttribute(64, "name", "meeting-time");
-                        builder.AddAttribute(65, "disabled", field.UserEditable);
-                        builder.AddAttribute(66, "bind", "dict[field]");
+                        builder.AddAttribute(65, "disabled", !isEditMode || !field.UserEditable);
+                        builder.AddAttribute(66, "value", BindConverter.FormatValue(questionAnswerPair[field.Id].Item1.Value, (CultureInfo)null));
+                        builder.AddAttribute(66, "onchange", EventCallback.Factory.CreateBinder(this,
+                            value => questionAnswerPair[field.Id].Item1.Value = value,
+                            questionAnswerPair[field.Id].Item1.Value, (CultureInfo)null));
+                        builder.SetUpdatesAttributeName("value");
                         builder.AddAttribute(67, "min", field.MinValue);
                         builder.AddAttribute(68, "max", field.MaxValue);
                         builder.CloseElement();
@@ -175,23 +178,22 @@ namespace BlazorSharedUI.Components
                     {
                         builder.OpenElement(69, "input");
                         builder.AddAttribute(70, "type", "checkbox");
-                        builder.AddAttribute(71, "id", "checkbox");
-                        builder.AddAttribute(72, "disabled", field.UserEditable);
-                        builder.AddAttribute(73, "checked", BindConverter.FormatValue(questionAnswerPair[field.Id].Item1.Value, (CultureInfo)null));
+                        builder.AddAttribute(71, "id", "checkbox-" + field.Id);
+                        builder.AddAttribute(72, "disabled", !isEditMode || !field.UserEditable);
+                        builder.AddAttribute(73, "checked", bool.TryParse(questionAnswerPair[field.Id].Item1.Value, out var isChecked) && isChecked);
                         builder.AddAttribute(74, "onchange", EventCallback.Factory.CreateBinder(this,
-                            value => questionAnswerPair[field.Id].Item1.Value = value,
-                            questionAnswerPair[field.Id].Item1.Value, (CultureInfo)null));
+                            (bool value) => questionAnswerPair[field.Id].Item1.Value = value.ToString(), isChecked));
                         builder.SetUpdatesAttributeName("checked");
                         builder.CloseElement();
                         builder.AddMarkupContent(75, " ");
 
                         builder.OpenElement(76, "label");
-                        builder.AddAttribute(77, "for", "checkbox");
+                        builder.AddAttribute(77, "for", "checkbox-" + field.Id);
                         builder.AddContent(78, field.ShortName);
                         builder.CloseElement();
                         builder.AddMarkupContent(79, " ");
                         builder.OpenElement(80, "label");
-                        builder.AddAttribute(81, "for", "checkbox");
+                        builder.AddAttribute(81, "for", "checkbox-" + field.Id);
                         builder.AddContent(82, field.Prompt);
                         builder.CloseElement();
                     }
