@@ -74,8 +74,9 @@ namespace BlazorSharedUI.Components
         {
             Model = await GetModel();
 
-            // Ids are appended to the existing list, so repeated updates can add the same id more
-            // than once; lookups only test for presence.
+            // The id list is rebuilt from the organization settings on every update; lookups only
+            // test for presence.
+            SelectedProtocolIds.Clear();
             foreach (var p in Model.SelectedProtocols)
             {
                 SelectedProtocolIds.Add(p.Id);
