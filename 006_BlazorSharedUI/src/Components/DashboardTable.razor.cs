@@ -191,7 +191,7 @@ namespace BlazorSharedUI.Components
 
             // The first render can run before OnInitializedAsync has filled TableData, so a null
             // TableData falls back to the full list. ShowAllTableData also restores the full list
-            // when filtering left it empty but no search text or date bound is set.
+            // when filtering left it empty but no search text, status or date bound is set.
             if (TableData == null || ShowAllTableData())
             {
                 TableData = AllTableData;
@@ -803,17 +803,17 @@ namespace BlazorSharedUI.Components
                 TableData = TableData.Where<FitTestData>(td => td.Result == FilterStatus).ToArray();
             }
             // Both date bounds are inclusive and compare against the local test date. A date
-            // picked in the input parses to midnight, so with an end date of 2024-05-10 a test at
-            // 09:00 that day falls outside the range.
+            // picked in the input parses to midnight, so the end bound covers the whole of that
+            // day: with an end date of 2024-05-10 a test at 09:00 that day falls inside the range.
             if (startdate != null && enddate != null)
             {
                 //Get rows that are between BOTH dates (inclusive)
-                TableData = TableData.Where<FitTestData>(td => td.TestDate >= startdate && td.TestDate <= enddate).ToArray();
+                TableData = TableData.Where<FitTestData>(td => td.TestDate >= startdate && td.TestDate < enddate?.AddDays(1)).ToArray();
             }
             if (enddate != null && startdate == null)
             {
                 //Get rows that are before the end date (inclusive)
-                TableData = TableData.Where<FitTestData>(td => td.TestDate <= enddate).ToArray();
+                TableData = TableData.Where<FitTestData>(td => td.TestDate < enddate?.AddDays(1)).ToArray();
             }
             if (startdate != null && enddate == null)
             {
@@ -824,8 +824,8 @@ namespace BlazorSharedUI.Components
 
         /// <summary>
         /// Returns true only when all of these hold: the filtered view is empty, the full list is
-        /// not, the search text is null or empty, and both date bounds are null. The status filter
-        /// is not among the conditions checked here.
+        /// not, the search text is null or empty, the status filter is null, and both date bounds
+        /// are null.
         /// </summary>
         private bool ShowAllTableData()
         {
@@ -833,7 +833,7 @@ namespace BlazorSharedUI.Components
             {
                 if (SearchString == "" || SearchString == null)
                 {
-                    if (startdate == null && enddate == null)
+                    if (startdate == null && enddate == null && FilterStatus == null)
                     {
                         return true;
                     }
