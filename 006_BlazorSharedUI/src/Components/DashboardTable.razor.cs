@@ -434,7 +434,7 @@ namespace BlazorSharedUI.Components
                         }
                     }
 
-                    fitTests = gft_lst.Take(5).ToList();
+                    fitTests = gft_lst.Where(ft => ft.DueDate > DateTimeOffset.Now).Take(5).ToList();
                 }
                 catch (Exception ex)
                 {

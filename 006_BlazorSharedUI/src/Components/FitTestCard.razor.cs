@@ -132,8 +132,8 @@ namespace BlazorSharedUI.Components
             builder.CloseElement();
 
             // FitTests is only assigned in OnParametersSet when one of the inputs is non-empty, so
-            // with both inputs null this loop has no list to enumerate.
-            foreach (var test in FitTests)
+            // with both inputs null this loop enumerates an empty list.
+            foreach (var test in FitTests ?? new List<FitTestReportModel>())
             {
                 builder.OpenElement(53, "tr");
                 builder.OpenElement(54, "td");
@@ -255,8 +255,8 @@ namespace BlazorSharedUI.Components
 
         /// <summary>
         /// Keeps passing tests only, one per respirator model, choosing the latest due date in each
-        /// group, and caps the result at five. The cap is applied before the caller drops expired
-        /// tests, so fewer than five can remain even when more valid models exist. Tests that share
+        /// group, and caps the result at five. Expired tests are dropped before the cap is applied,
+        /// so valid models are not crowded out by expired ones. Tests that share
         /// a model name but come from different manufacturers collapse into one row.
         /// </summary>
         protected List<FitTestReportModel> FilterFitTests(List<FitTestReportModel> allTests)
@@ -273,7 +273,7 @@ namespace BlazorSharedUI.Components
             }
             // Take(5) follows group order, which is the first appearance of each model in the
             // input, not the due-date order.
-            return filtered.Take(5).ToList();
+            return filtered.Where(ft => ft.DueDate > DateTimeOffset.Now).Take(5).ToList();
         }
 
         protected async Task PrintCardClicked()

@@ -1692,7 +1692,7 @@ namespace BlazorSharedUI.Pages
                         }
                     }
 
-                    fitTests = mostRecentList.Take(5).ToList();
+                    fitTests = mostRecentList.Where(ft => ft.DueDate > DateTimeOffset.Now).Take(5).ToList();
 
                     ModalOptions options = new ModalOptions
                     {

@@ -136,7 +136,7 @@ namespace BlazorSharedUI.Pages
                 }
                 // At most five models are shown, taken in first-seen order from the API list, not
                 // sorted by date.
-                fitTestsReportList = latestUniqueFitTests.Take(5).ToList();
+                fitTestsReportList = latestUniqueFitTests.Where(ft => ft.DueDate > DateTimeOffset.Now).Take(5).ToList();
             }
             catch (Exception ex)
             {

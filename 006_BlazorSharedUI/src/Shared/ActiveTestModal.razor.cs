@@ -191,7 +191,7 @@ namespace BlazorSharedUI.Shared
                                 temp.Add(max);
                             }
                         }
-                        fitTests = temp.Take(5).ToList();
+                        fitTests = temp.Where(ft => ft.DueDate > DateTimeOffset.Now).Take(5).ToList();
                     }
                     catch (Exception e)
                     {
