@@ -110,6 +110,9 @@ namespace BlazorSharedUI.Components
 
             builder.CloseElement();
             builder.CloseElement();
+            builder.OpenComponent<NavigationLock>(29);
+            builder.AddAttribute(30, "OnBeforeInternalNavigation", EventCallback.Factory.Create<LocationChangingContext>(this, OnBeforeInternalNavigation));
+            builder.CloseComponent();
             builder.AddMarkupContent(27, "\r\n");
             builder.AddMarkupContent(28, "<style>\r\n    .container {\r\n        display: flex;\r\n        justify-content: space-between; /* Optional: Adds space between the components */\r\n        gap: 10px; /* Optional: Space between components */\r\n    }\r\n\r\n    .container-spinner {\r\n        display: flex;\r\n        justify-content: center; /* Centers horizontally */\r\n        align-items: center; /* Centers vertically */\r\n    }\r\n    .component {\r\n        flex: 1; /* Optional: Make both components take equal space */\r\n        padding: 10px;\r\n        border: 1px solid #ccc;\r\n    }\r\n\r\n    .spinner-wrapper {\r\n        margin-top: 5rem;\r\n        margin-bottom: 5rem;\r\n    }\r\n\r\n    .spinner-border {\r\n        width: 5rem; /* Increase the size */\r\n        height: 5rem; /* Increase the size */\r\n        border-width: 0.5rem; /* Make the spinner border thicker */\r\n        border-style: solid;\r\n        border-color: #29ABE2 transparent transparent transparent; /* Customize color */\r\n        border-radius: 50%;\r\n    }\r\n   \r\n\r\n\r\n</style>");
         }
@@ -189,7 +192,19 @@ namespace BlazorSharedUI.Components
                 UploadedFiles = new();
             }
             var previousFileCount = UploadedFiles.Count;
-            var browserFiles = e.GetMultipleFiles(MaxFileCount);
+            IReadOnlyList<IBrowserFile> browserFiles;
+            try
+            {
+                browserFiles = e.GetMultipleFiles(MaxFileCount);
+            }
+            catch (InvalidOperationException ex)
+            {
+                logger.Warning(ex, "Too many files selected for upload");
+                UploadingFiles = false;
+                endLoading();
+                StateHasChanged();
+                return;
+            }
             // Metadata about actual upload is stored in UploadedFile
             foreach (var file in browserFiles)
             {
@@ -209,9 +224,9 @@ namespace BlazorSharedUI.Components
 
             foreach (var file in browserFiles)
             {
-                // The result is matched back to its row by file name, so the first entry in the
-                // list carrying that name receives the metadata, extension, data and outcome.
-                var index = UploadedFiles.FindIndex(f => f.Name == file.Name);
+                // The result is matched back to its row by the browser file it came from, so the
+                // row created for that file receives the metadata, extension, data and outcome.
+                var index = UploadedFiles.FindIndex(f => f.File == file);
                 if (index > -1)
                 {
                     var metadata = UploadedFiles[index];
@@ -280,6 +295,7 @@ namespace BlazorSharedUI.Components
                 StateHasChanged();
             }
             endLoading();
+            StateHasChanged();
         }
 
         /// <summary>
@@ -329,6 +345,7 @@ namespace BlazorSharedUI.Components
             {
                 UploadedFiles = new();
             }
+            var addedFiles = new List<UploadedFile>();
             foreach (var db in dbs)
             {
                 var uploadedFile = new UploadedFile
@@ -339,6 +356,7 @@ namespace BlazorSharedUI.Components
                     UploadSource = UploadSource.AccufitDB
                 };
                 UploadedFiles.Add(uploadedFile);
+                addedFiles.Add(uploadedFile);
             }
             StateHasChanged();
 
@@ -355,7 +373,7 @@ namespace BlazorSharedUI.Components
                     // instead of being sent to the server.
                     if (db.Data == null)
                     {
-                        var f = UploadedFiles?.FirstOrDefault(f => f.Name == db.FileName);
+                        var f = UploadedFiles?.FirstOrDefault(f => f == addedFiles[i]);
                         if (f != null)
                         {
                             f.ErrorMessage = "Error reading database.";
@@ -365,7 +383,7 @@ namespace BlazorSharedUI.Components
                     else
                     {
                         Console.WriteLine($"String length from reading db {db.FileName}:{db.Data.Length}");
-                        var index = UploadedFiles.FindIndex(f => f.Name == db.FileName);
+                        var index = UploadedFiles.FindIndex(f => f == addedFiles[i]);
                         if (index > -1)
                         {
                             var metadata = UploadedFiles[index];
