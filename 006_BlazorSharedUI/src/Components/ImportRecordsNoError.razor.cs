@@ -333,11 +333,17 @@ namespace BlazorSharedUI.Components
             // The spinner replaces the whole page while the import runs, which also removes the
             // buttons so a second click cannot start another import.
             startLoading();
-            await RunImport();
-            // OnContinue(true) is raised even when RunImport returns null, so the parent must read
-            // the uploaded file's Result, IsImported or ErrorMessage to tell success from failure.
-            await OnContinue.InvokeAsync(true);
-            endLoading();
+            try
+            {
+                await RunImport();
+                // OnContinue(true) is raised even when RunImport returns null, so the parent must read
+                // the uploaded file's Result, IsImported or ErrorMessage to tell success from failure.
+                await OnContinue.InvokeAsync(true);
+            }
+            finally
+            {
+                endLoading();
+            }
         }
 
         private async Task ContinueImportNative()
@@ -347,10 +353,16 @@ namespace BlazorSharedUI.Components
             // Yielding for one millisecond lets the renderer paint the spinner before the import
             // call; without it the native host may not show the loading state until the import has
             // finished.
-            await Task.Delay(1);
-            await RunImport();
-            await OnContinue.InvokeAsync(true);
-            endLoading();
+            try
+            {
+                await Task.Delay(1);
+                await RunImport();
+                await OnContinue.InvokeAsync(true);
+            }
+            finally
+            {
+                endLoading();
+            }
         }
 
         /// <summary>
@@ -471,15 +483,19 @@ namespace BlazorSharedUI.Components
                     StateHasChanged();
                     return result; // Success
                 }
-                catch (SwaggerException<string>)
+                catch (SwaggerException<string> ex)
                 {
+                    logger.Error(ex, "Import failed");
+                    errorMessage = string.IsNullOrEmpty(ex.Result) ? ex.Message : ex.Result;
                 }
-                catch (SwaggerException)
+                catch (SwaggerException ex)
                 {
+                    logger.Error(ex, "Import failed");
+                    errorMessage = ex.Message;
                 }
 
                 // This is reached only after a SwaggerException, so the file's ErrorMessage is set
-                // to an empty string. Other exception types are not caught and propagate to the
+                // to the error details. Other exception types are not caught and propagate to the
                 // click handler.
                 file.ErrorMessage = errorMessage;
                 StateHasChanged();
