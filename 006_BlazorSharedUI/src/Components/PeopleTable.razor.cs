@@ -707,6 +707,7 @@ namespace BlazorSharedUI.Components
                 // under "PeoplePerPage" in local storage, and OnInitializedAsync reads the same
                 // key.
                 peoplePerPage = result;
+                CurPage = 1;
                 //Save the value to local storage
                 await localStorage.SetItemAsync("PeoplePerPage", peoplePerPage);
             }
@@ -740,7 +741,8 @@ namespace BlazorSharedUI.Components
                     {
                         // Every row that passes the current filters is added, including rows on
                         // other pages, not just the visible slice.
-                        SelectedPeopleIds.Add(person.Id);
+                        if (!SelectedPeopleIds.Contains(person.Id))
+                            SelectedPeopleIds.Add(person.Id);
                     }
                 }
                 else
@@ -800,6 +802,7 @@ namespace BlazorSharedUI.Components
             {
                 startdate = null;
             }
+            CurPage = 1;
             RefreshTableData();
         }
 
@@ -820,6 +823,7 @@ namespace BlazorSharedUI.Components
                 enddate = null;
             }
 
+            CurPage = 1;
             RefreshTableData();
         }
 
@@ -1140,10 +1144,11 @@ namespace BlazorSharedUI.Components
         }
 
         /// <summary>
-        /// Unlike a search change, a status change leaves CurPage as it is.
+        /// Like a search change, a status change goes back to page 1.
         /// </summary>
         private void UpdateStatus(string newValue)
         {
+            CurPage = 1;
             // Unparsable text and "-1" both become null, which RefreshTableData treats the same as
             // "All".
             if (int.TryParse(newValue, out int result) && result != -1)
@@ -1403,11 +1408,18 @@ namespace BlazorSharedUI.Components
                         return "";
                     }
                 });
-                // Cells are joined with commas exactly as they are. The header and the rows use
+                // Cells holding commas, quotes or line breaks are quoted. The header and the rows use
                 // the same selected-column filter, so each row lines up with the header.
-                csvContent.AppendLine(string.Join(",", rowValues));
+                csvContent.AppendLine(string.Join(",", rowValues.Select(CsvCell)));
             }
             return csvContent.ToString();
+        }
+
+        private static string CsvCell(string value)
+        {
+            if (value != null && value.IndexOfAny(new[] { ',', '"', '\n', '\r' }) >= 0)
+                return "\"" + value.Replace("\"", "\"\"") + "\"";
+            return value;
         }
         /// <summary>
         /// Download .csv format to local computer
