@@ -162,9 +162,9 @@ namespace BlazorSharedUI.Components
             // Person is supplied.
             builder.AddAttribute(42, "PersonId", Person.Id);
             builder.AddAttribute(43, "questionAnswerPair", questionAnswerPair);
-            // The child receives the negation of isEditing, so its isEditMode is true while this
-            // card is in view mode.
-            builder.AddAttribute(44, "isEditMode", !isEditing);
+            // The child receives isEditing directly, so its isEditMode is true while this
+            // card is in edit mode.
+            builder.AddAttribute(44, "isEditMode", isEditing);
             builder.CloseComponent();
             builder.CloseElement();
             builder.AddMarkupContent(45, "\n");
@@ -328,7 +328,7 @@ namespace BlazorSharedUI.Components
                     {
                         await ApiClient.CustomField_UpdateAnswerAsync(qaPair.Value.Item1);
                     } 
-                    else if(qaPair.Value.Item1 != null && !(qaPair.Value.Item1.Value.Equals(String.Empty)))
+                    else if(qaPair.Value.Item1 != null && !String.IsNullOrEmpty(qaPair.Value.Item1.Value))
                     {
                         await ApiClient.CustomField_CreateAnswerAsync(qaPair.Value.Item1);
                     }   
