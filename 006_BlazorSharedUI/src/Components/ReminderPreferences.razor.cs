@@ -153,17 +153,29 @@ namespace BlazorSharedUI.Components
             // reads ReminderSettings.CommunicationMethods.
             await InitRenderSettingsModel();
             InitTimeZoneOptions();
+            if (ReminderSettings == null)
+            {
+                return;
+            }
             InitCommunicationMethods();
         }
 
         private async Task InitRenderSettingsModel()
         {
-            ReminderSettings = await GetOrgReminderSettings();
+            try
+            {
+                ReminderSettings = await GetOrgReminderSettings();
+            }
+            catch (Exception)
+            {
+                // Settings could not be read; leave them unset so nothing can be edited or saved.
+                return;
+            }
 
             // first time create new
             if (ReminderSettings == null)
             {
-                // Used when the fetch returns null or throws; no schedule bits are set and
+                // Used when no settings record exists; no schedule bits are set and
                 // reminders stay off until the admin enables them.
                 ReminderSettings = new ReminderSettingsModel()
                 {
@@ -296,8 +308,8 @@ namespace BlazorSharedUI.Components
         }
 
         /// <summary>
-        /// Any exception, including a missing record, is logged at debug level and yields null so
-        /// the caller builds defaults.
+        /// A missing record is logged at debug level and yields null so the caller builds defaults;
+        /// any other exception is logged and rethrown.
         /// </summary>
         private async Task<ReminderSettingsModel> GetOrgReminderSettings()
         {
@@ -306,10 +318,15 @@ namespace BlazorSharedUI.Components
             {
                 result = await ApiClient.Reminders_GetReminderSettingsAsync();
             }
-            catch (Exception ex)
+            catch (SwaggerException ex) when (ex.StatusCode is 204 or 404)
             {
                 // nothing to show - orgnaization settings do not exist
                 logger.Debug(ex.Message);
+            }
+            catch (Exception ex)
+            {
+                logger.Error(ex, "Failed to load reminder settings");
+                throw;
             }
             return result;
         }
