@@ -75,8 +75,7 @@ namespace BlazorSharedUI.Components
 				builder.AddContent(26, SharedLoc["Actions"].Value);
 				builder.CloseElement();
 			}
-			// A trailing empty header cell is always added, so with ShowActions the header has six
-			// cells while each row has four.
+			// A trailing empty header cell is always added; each row adds matching cells.
 			builder.AddMarkupContent(27, "<th class=\"exo-600\">&nbsp;</th>");
 			builder.CloseElement();
 			builder.CloseElement();
@@ -125,6 +124,12 @@ namespace BlazorSharedUI.Components
 					// A missing last-active date shows as a dash.
 					builder.AddContent(51, user.LastActive?.ToString("MM/dd/yyyy hh:mm tt") ?? "-");
 					builder.CloseElement();
+					if (ShowActions)
+					{
+						builder.OpenElement(52, "td");
+						builder.CloseElement();
+					}
+					builder.AddMarkupContent(53, "<td>&nbsp;</td>");
 
 					builder.CloseElement();
 				}
