@@ -406,6 +406,7 @@ namespace BlazorSharedUI.Components
             if (int.TryParse(newItemsPerPage, out int newValidationsPerPage) && newValidationsPerPage != -1)
             {
                 validationsPerPage = newValidationsPerPage;
+                CurPage = 1;
                 // The page size is persisted under the same key that OnInitializedAsync reads.
                 await localStorage.SetItemAsync<int>("ValidationsPerPage", validationsPerPage);
             }
