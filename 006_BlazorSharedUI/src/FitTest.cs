@@ -119,8 +119,12 @@ namespace BlazorSharedUI
 
             // Reset in case we're running twice
             cancelled = false;
+            Errored = false;
+            Completed = false;
+            Started = false;
             Failed = false;
             FailedEarly = false;
+            FailedAmbient = false;
             OverallFitFactor = null;
 
             if (!await m_Device.EnableRemote(true))

@@ -157,12 +157,12 @@ namespace DBManFitTest
         [JsonIgnore]
         public long TestDateEpoch
         {
-            // The DateTime Kind decides the offset. A Kind of Local or Unspecified is read as
-            // local time before converting.
+            // The DateTime Kind decides the offset. A Kind of Unspecified is read as the UTC clock,
+            // as the setter stores it; Local is converted.
             get
             {
                 if (TestDate != null)
-                    return new DateTimeOffset((DateTime)TestDate).ToUnixTimeMilliseconds();
+                    return new DateTimeOffset(((DateTime)TestDate).Kind == DateTimeKind.Unspecified ? DateTime.SpecifyKind((DateTime)TestDate, DateTimeKind.Utc) : (DateTime)TestDate).ToUnixTimeMilliseconds();
 
                 return 0;
             }
@@ -182,7 +182,7 @@ namespace DBManFitTest
             get
             {
                 if (DueDate != null)
-                    return new DateTimeOffset((DateTime)DueDate).ToUnixTimeMilliseconds();
+                    return new DateTimeOffset(((DateTime)DueDate).Kind == DateTimeKind.Unspecified ? DateTime.SpecifyKind((DateTime)DueDate, DateTimeKind.Utc) : (DateTime)DueDate).ToUnixTimeMilliseconds();
 
                 return 0;
             }
