@@ -564,6 +564,7 @@ namespace BlazorSharedUI.Pages
             if (fitTest.TestInProgress != true)
             {
                 fitTest.CompletedTestReport = null;
+                fitTest.fitTestId = 0;
                 fitTest.FitFactorValue = null;
                 fitTest.TestDevice = null;
                 fitTest.TestRespirator = null;
@@ -592,6 +593,7 @@ namespace BlazorSharedUI.Pages
         {
             fitTest.FitFactorValue = null;
             fitTest.CompletedTestReport = null;
+            fitTest.fitTestId = 0;
             if (!delayStateChange)
             {
                 StateHasChanged();
@@ -836,6 +838,7 @@ namespace BlazorSharedUI.Pages
                     // respirator and comfort answers are chosen again.
                     fitTestData.RespiratorDetails = null;
                     fitTestData.TestRespirator = null;
+                    if (!FitTestRunning) AppState.EnableSwitchOrg();
                     StateHasChanged();
                 }
                 else if(fitTestData.ReadyToStart)
@@ -1131,6 +1134,12 @@ namespace BlazorSharedUI.Pages
 
                 // If exception, then Org Switcher is unlocked by default
                 AppState.EnableSwitchOrg();
+                if (fitTestData != null)
+                {
+                    fitTestData.TestInProgress = false;
+                    fitTestData.TestStatusMessage = ex.Message;
+                    StateHasChanged();
+                }
             }
         }
 
