@@ -33,7 +33,7 @@ public partial class PersonDetails : ComponentBase
     /// <summary>
     /// Runs on every parameter change. As async void, the caller never awaits it, so the first
     /// render happens before the data arrives; the StateHasChanged at the end redraws once loading
-    /// finishes. An exception after the try block escapes unobserved.
+    /// finishes. A failed org info load is logged and the rest of the method still runs.
     /// </summary>
     protected override async void OnParametersSet()
     {
@@ -57,10 +57,17 @@ public partial class PersonDetails : ComponentBase
         }
 
         // This runs even when PersonId is null, so the region can load without a person.
-        var orgInfo = await ApiClient.Organization_GetCurrentOrgInfoAsync();
-        if (orgInfo != null)
-            if (orgInfo.Location != null)
-                location = orgInfo.Location;
+        try
+        {
+            var orgInfo = await ApiClient.Organization_GetCurrentOrgInfoAsync();
+            if (orgInfo != null)
+                if (orgInfo.Location != null)
+                    location = orgInfo.Location;
+        }
+        catch (Exception e)
+        {
+            logger.Debug(e.Message);
+        }
 
         // Reminder settings are fetched only in the web app; elsewhere they stay null, which hides
         // the reminders button.
