@@ -172,9 +172,11 @@ namespace BlazorSharedUI.Pages
                 }
                 else
                 {
-                    // Only the devices are stopped here. RealtimeRunning is not cleared by
-                    // StopRealtime.
+                    // StopRealtime stops the devices; the run and the organization switch are
+                    // released here.
                     await StopRealtime();
+                    RealtimeRunning = false;
+                    AppState.EnableSwitchOrg();
                 }
             }
         }
@@ -386,6 +388,8 @@ namespace BlazorSharedUI.Pages
                 // A device card is also added through AddInitialDeviceCard, which registers it
                 // with the graph.
                 await AddInitialDeviceCard(newCheck.Device);
+                StateHasChanged();
+                return;
             }
 
             RealtimeCards.Add(newCheck);
@@ -473,7 +477,7 @@ namespace BlazorSharedUI.Pages
             if (RealtimeRunning)
             {
                 // Cards with no device are left out of the command lists.
-                var runningCards = RealtimeCards.Where(d => d.Device != null);  // No device card doesn't count
+                var runningCards = RealtimeCards.Where(d => d.Device != null).ToList();  // No device card doesn't count
                 var runningDevices = runningCards.Select(c => c.Device);
 
                 if (newMode == GraphingMode.FitFactor)
@@ -552,7 +556,7 @@ namespace BlazorSharedUI.Pages
 
         public async Task StartRealtime()
         {
-            var runningCards = RealtimeCards.Where(d => d.Device != null);  // No device card doesn't count
+            var runningCards = RealtimeCards.Where(d => d.Device != null).ToList();  // No device card doesn't count
             var runningDevices = runningCards.Select(c => c.Device);
 
             SamplesReceived = 0;
@@ -584,16 +588,23 @@ namespace BlazorSharedUI.Pages
                     anyFailed = await SendRealtimeCommands(runningDevices);
                     if (anyFailed)
                     {
-                        // Only the fit factor path stops devices here on failure. A valve failure
-                        // in ambient mode just leaves RealtimeStart cleared and the run not
-                        // started.
+                        // On failure the devices are stopped here, RealtimeStart is cleared and
+                        // the run is not started.
                         await StopDevices(clearCommandError: false);
                     }
                 }
                 else
                 {
                     anyFailed = await SendValveCommands(runningDevices);
+                    if (anyFailed)
+                    {
+                        await StopDevices(clearCommandError: false);
+                    }
                 }
+            }
+            else
+            {
+                await StopDevices(clearCommandError: false);
             }
             RealtimeStart = DateTime.Now;
 
@@ -633,7 +644,7 @@ namespace BlazorSharedUI.Pages
                 logger.Debug("in read report loop");
                 Console.WriteLine("in read report loop");
                 await Task.Delay(50);  // Give time for updates from InvokeVoidAsync that aren't reflected in canvas
-                var validCards = RealtimeCards.Where(c => c.IsRunning); // Don't read from NoDevice cards, or cards that aren't running yet
+                var validCards = RealtimeCards.Where(c => c.IsRunning).ToList(); // Don't read from NoDevice cards, or cards that aren't running yet
                 foreach (var card in validCards)
                 {
                     Report report = null;
@@ -662,7 +673,7 @@ namespace BlazorSharedUI.Pages
             // This loop is ended the same way as ReadReportLoop.
             while (RealtimeRunning && GraphMode == GraphingMode.AmbientConcentration)
             {
-                var validCards = RealtimeCards.Where(c => c.IsRunning); // Don't read from NoDevice cards, or cards that aren't running yet
+                var validCards = RealtimeCards.Where(c => c.IsRunning).ToList(); // Don't read from NoDevice cards, or cards that aren't running yet
                 foreach (var card in validCards)
                 {
                     Device.FData? fData = null;
