@@ -88,12 +88,13 @@ public partial class CustomProtocols : ComponentBase
     }
 
     /// <summary>
-    /// This appends to SelectedProtocolIds and protocols without clearing them, so each parameter
-    /// set adds entries again; duplicate ids can build up.
+    /// This clears SelectedProtocolIds and protocols before filling them, so each parameter
+    /// set rebuilds them from the loaded data.
     /// </summary>
     protected override async Task OnParametersSetAsync()
     {
         Model = await GetModel();
+        SelectedProtocolIds.Clear();
         foreach (var protocol in Model.SelectedProtocols)
         {
             SelectedProtocolIds.Add(protocol.Id);
@@ -101,6 +102,7 @@ public partial class CustomProtocols : ComponentBase
 
         var protocolList = await GetProtocolModelList();
 
+        protocols.Clear();
         foreach (var protocol in protocolList)
         {
             protocols.Add(protocol);
@@ -192,11 +194,10 @@ public partial class CustomProtocols : ComponentBase
             // Organization settings are reloaded before the soft delete, so Model does not reflect
             // the delete.
             Model = await GetModel();
-            // This call is outside the try, so a failing delete throws out of the handler and
-            // skips the list reload.
-            await ApiClient.Protocol_SoftDeleteAsync(protocol);
+            // A failing delete is logged and skips the list reload.
             try
             {
+                await ApiClient.Protocol_SoftDeleteAsync(protocol);
                 protocols = await GetProtocolModelList();
             }
             catch (Exception ex)
