@@ -19,7 +19,7 @@ namespace BlazorSharedUI.Pages.Settings
 {
 	[Authorize]
 	[Route("/settings/operator")]
-	public class OperatorSettings : ComponentBase
+	public class OperatorSettings : ComponentBase, IDisposable
 	{
 		/// <summary>
 		/// Operators currently shown in the dropdown. The search filter replaces this list, and
@@ -302,8 +302,10 @@ namespace BlazorSharedUI.Pages.Settings
 					// for the new user.
 					var operatorId = await CreateOperator(operatorCreated.FirstName, operatorCreated.LastName);
 					
-					if(operatorId.HasValue) operatorCreated.Id = operatorId.Value;
+					if (!operatorId.HasValue) return;
+					operatorCreated.Id = operatorId.Value;
 					listOfOperators.Add(operatorCreated);
+					if (!ReferenceEquals(listOfOperators, AlllistOfOperators)) AlllistOfOperators.Add(operatorCreated);
 					
 					await ChooseOperator(operatorCreated);
 
@@ -320,13 +322,14 @@ namespace BlazorSharedUI.Pages.Settings
 			var userId = 0;
 			try
 			{
-				// If the call throws, userId stays 0 and that 0 is what gets returned.
+				// If the call throws, null is returned.
 				userId = await ApiClient.User_CreateUserAsync(firstName, lastName, ""); ;
 			}
 			catch (Exception ex)
 			{
 				logger.Error(ex, ex.Message);
 				Console.WriteLine(ex.Message);
+				return null;
 			}
 
 			return userId;
@@ -339,7 +342,6 @@ namespace BlazorSharedUI.Pages.Settings
 			await AppState.SetOperatorId(chosenOperator.Id);
 			operatorChosen = chosenOperator;
 			HideOperatorDropdown();
-			AppState.OperatorIdUpdated += RefreshComponent;
 			StateHasChanged();
 
 		}
@@ -349,6 +351,11 @@ namespace BlazorSharedUI.Pages.Settings
 		private void RefreshComponent()
 		{
 			StateHasChanged();
+		}
+
+		public void Dispose()
+		{
+			AppState.OperatorIdUpdated -= RefreshComponent;
 		}
 
 		private void UpdateSearchString(string newValue)
