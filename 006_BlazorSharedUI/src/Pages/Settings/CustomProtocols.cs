@@ -95,7 +95,7 @@ public partial class CustomProtocols : ComponentBase
     {
         Model = await GetModel();
         SelectedProtocolIds.Clear();
-        foreach (var protocol in Model.SelectedProtocols)
+        foreach (var protocol in Model?.SelectedProtocols ?? new List<SelectProtocolModel>())
         {
             SelectedProtocolIds.Add(protocol.Id);
         }

@@ -80,16 +80,17 @@ namespace BlazorSharedUI.Pages.Settings
         }
 
         /// <summary>
-        /// Runs on first render and on every parameter change. SelectedRespiratorIds is only added
-        /// to here, never cleared, so a second run adds each selected id again.
+        /// Runs on first render and on every parameter change. SelectedRespiratorIds is cleared and
+        /// refilled here on each run.
         /// </summary>
         protected override async Task OnParametersSetAsync()
         {
 
             Model = await GetModel();
 
-            // Throws if GetModel returns null, because nothing before this line checks Model.
-            SelectedRespirators = Model.SelectedRespirators.ToList();
+            // If GetModel returns null, the selection is left empty.
+            SelectedRespirators = Model?.SelectedRespirators.ToList() ?? new();
+            SelectedRespiratorIds.Clear();
             foreach(var respirator in SelectedRespirators)
             {
                 SelectedRespiratorIds.Add(respirator.Id);
@@ -322,8 +323,8 @@ namespace BlazorSharedUI.Pages.Settings
         }
 
         /// <summary>
-        /// Archives only after confirmation. The archive call has no try/catch, so a failure ends
-        /// this async void method unobserved and the list is not refreshed.
+        /// Archives only after confirmation. If the archive call fails, it is logged and the list
+        /// is not refreshed.
         /// </summary>
         private async void SoftDeleteRespirator(int id)
         {
@@ -344,7 +345,15 @@ namespace BlazorSharedUI.Pages.Settings
             var result = await modal.Result;
             if (!result.Cancelled)
             {
-                await ApiClient.Respirator_ArchiveRespiratorAsync(id);
+                try
+                {
+                    await ApiClient.Respirator_ArchiveRespiratorAsync(id);
+                }
+                catch (Exception e)
+                {
+                    logger.Debug(e.Message);
+                    return;
+                }
                 Model = await GetModel();
                 try
                 {
