@@ -24,8 +24,8 @@ namespace BlazorSharedUI.Shared
 
         private async Task Confirm()
         {
-            // An invalid email cancels the dialog instead of keeping it open, so the caller sees a
-            // cancelled result, not the model.
+            // An invalid email closes the dialog with no data, so the caller shows its email error;
+            // only Cancel gives a cancelled result.
             if (CreateInvite())
             {
                 // The caller receives the bound model and is left to send the invite.
@@ -33,7 +33,7 @@ namespace BlazorSharedUI.Shared
             }
             else
             {
-                await Cancel();
+                await BlazoredModal.CloseAsync(Blazored.Modal.Services.ModalResult.Ok());
             }
         }
 

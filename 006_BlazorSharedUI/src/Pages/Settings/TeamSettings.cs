@@ -176,7 +176,7 @@ public class TeamSettings : ComponentBase
 
             IList<PendingTeamMemberModel> inviteTeam = await ApiClient.Settings_GetPendingTeamMembersAsync();
             Invites = inviteTeam.ToList();
-        }else
+        }else if (!result.Cancelled)
         {
             var SharedParameters = new ModalParameters();
             SharedParameters.Add("Title", (string)SharedLoc["Error"]);
