@@ -12,8 +12,8 @@ using Microsoft.Extensions.Localization;
 namespace BlazorSharedUI.Shared;
 
 /// <summary>
-/// Invite dialog. Closes with the edited InviteLinkCreateModel as data, or cancels when the model
-/// is null or has no e-mail.
+/// Invite dialog. Closes with the edited InviteLinkCreateModel as data, or with no data when the
+/// model is null or has no e-mail.
 /// </summary>
 [Authorize]
 public class AddAdminTeamMemberModal : ComponentBase
@@ -139,11 +139,11 @@ public class AddAdminTeamMemberModal : ComponentBase
     private async Task Confirm()
     {
 
-        // A missing or empty e-mail closes as cancelled, not Ok, so the caller gets no model to
-        // act on.
+        // A missing or empty e-mail closes as Ok with no data, so the caller shows its email error
+        // and gets no model to act on.
         if(Model == null || String.IsNullOrEmpty( Model.Email))
         {
-            await Cancel();
+            await BlazoredModal!.CloseAsync(ModalResult.Ok());
             return ;
         }
 

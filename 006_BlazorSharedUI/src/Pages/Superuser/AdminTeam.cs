@@ -114,8 +114,8 @@ namespace BlazorSharedUI.Pages.Superuser
             };
 
             var modalResult = await Modal.Show<AddAdminTeamMemberModal>("", parameters, options).Result;
-            // The error dialog also appears when the user simply cancels, because cancelling falls
-            // into the else branch.
+            // Cancelling shows no error; the error dialog appears only when the dialog closed
+            // without a cancel and without data.
             if (modalResult != null && !modalResult.Cancelled && modalResult.Data != null)
             {
                 // If Data is not an InviteLinkCreateModel, nothing happens and no error is shown.
@@ -133,7 +133,7 @@ namespace BlazorSharedUI.Pages.Superuser
 
                 }
             }
-            else
+            else if (modalResult == null || !modalResult.Cancelled)
             {
                 var parameterError = new ModalParameters();
                 parameterError.Add(nameof(ErrorModal.Title), SharedLoc["Error"].Value);
