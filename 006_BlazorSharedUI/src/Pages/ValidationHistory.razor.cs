@@ -120,7 +120,7 @@ namespace BlazorSharedUI.Pages
         /// </summary>
         protected override async Task OnAfterRenderAsync(bool firstRender)
         {
-            if (tablesInitialized == false)
+            if (tablesInitialized == false && !isLoading)
             {
                 await JSRuntime.InvokeVoidAsync("initDataTables");
                 tablesInitialized = true;
