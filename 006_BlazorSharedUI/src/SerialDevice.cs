@@ -211,9 +211,10 @@ public class SerialDevice : Device
     /// </summary>
     public async Task<bool> WaitUntil(Func<bool> condition, string? curCommand, int checkPeriod = 25, int timeout = 1000)
     {
+        var expired = false;
         var waitTask = Task.Run(async () =>
         {
-            while (!condition())
+            while (!expired && !condition())
             {
                 await Task.Delay(checkPeriod);
             }
@@ -221,6 +222,7 @@ public class SerialDevice : Device
 
         if (waitTask != await Task.WhenAny(waitTask, Task.Delay(timeout)))
         {
+            expired = true;
             if (curCommand != null)
             {
                 CommandError = curCommand;
@@ -875,7 +877,7 @@ public class SerialDevice : Device
             device.m_FData = null;
             return;
         }
-        if (!double.TryParse(splitStrings[0], out var density))
+        if (!double.TryParse(splitStrings[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var density))
         {
             logger.Warning("Invalid response for FCommand: {FCommand}", FCommand);
             Console.WriteLine("Invalid response");
