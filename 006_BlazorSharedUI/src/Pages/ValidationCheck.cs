@@ -260,10 +260,9 @@ namespace BlazorSharedUI.Pages
         }
 
         /// <summary>
-        /// Static, so every instance of this page shares one timer. ResetTimer disposes and
-        /// replaces it, so starting a countdown on one page instance cancels another's.
+        /// Each instance of this page owns its timer; ResetTimer disposes and replaces it.
         /// </summary>
-        private static System.Timers.Timer CountdownTimer = new System.Timers.Timer();
+        private System.Timers.Timer CountdownTimer = new System.Timers.Timer();
 
         private void ChangeTestDevice(int id, string serialNumber)
         {

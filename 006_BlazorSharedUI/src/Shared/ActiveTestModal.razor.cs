@@ -17,8 +17,12 @@ using BlazorSharedUI.Components;
 
 namespace BlazorSharedUI.Shared
 {
-    public partial class ActiveTestModal : ComponentBase
+    public partial class ActiveTestModal : ComponentBase, IDisposable
     {
+        void IDisposable.Dispose()
+        {
+            UpdateTimer.Dispose();
+        }
         [Inject] private IStringLocalizer<SharedResource> SharedLoc { get; set; }
         [Inject] private BaseClientFactory? ClientFactory { get; set; }
         [Inject] private IAppState AppState { get; set; } = null!;
@@ -31,10 +35,10 @@ namespace BlazorSharedUI.Shared
         protected IClient ApiClient => ClientFactory.GetClient();                                
                             
         /// <summary>
-        /// Static, so one timer is shared by every instance of the dialog; opening a new dialog
-        /// disposes the previous one's timer.
+        /// Each dialog instance owns its own timer; it is disposed when the dialog closes or is
+        /// disposed.
         /// </summary>
-        private static System.Timers.Timer UpdateTimer = new System.Timers.Timer();                     
+        private System.Timers.Timer UpdateTimer = new System.Timers.Timer();                     
         private static readonly ILogger logger = Log.ForContext<ActiveTestModal>();
                           
         [CascadingParameter] public IModalService? Modal { get; set; }
