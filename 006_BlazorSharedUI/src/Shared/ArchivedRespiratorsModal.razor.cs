@@ -26,22 +26,28 @@ namespace BlazorSharedUI.Shared
 
         /// <summary>
         /// This is async void, so the framework does not await the load; StateHasChanged is needed
-        /// to re-render once the list arrives, and an exception here is not caught.
+        /// to re-render once the list arrives, and an exception here is caught and logged.
         /// </summary>
         protected override async void OnInitialized()
         {
-            IList<SelectRespiratorModel> listOfRespirators = await ApiClient.Respirator_ArchivedListAsync();
-            ArchivedRespirators = listOfRespirators.ToList();
+            try
+            {
+                IList<SelectRespiratorModel> listOfRespirators = await ApiClient.Respirator_ArchivedListAsync();
+                ArchivedRespirators = listOfRespirators.ToList();
+            }
+            catch (Exception e)
+            {
+                logger.Debug(e.Message);
+            }
             StateHasChanged();
         }
 
         private async void UnArchiveResp(SelectRespiratorModel model)
         {
-            // This call sits outside the try, so a failed unarchive is not caught and the list is
-            // not refreshed.
-            await ApiClient.Respirator_UnArchiveRespiratorAsync(model.Model, model.Manufacturer.Id);
+            // A failed unarchive is caught and the list is not refreshed.
             try
             {
+                await ApiClient.Respirator_UnArchiveRespiratorAsync(model.Model, model.Manufacturer.Id);
                 // The list is refetched so the restored respirator drops out of the table.
                 IList<SelectRespiratorModel> listOfRespirators = await ApiClient.Respirator_ArchivedListAsync();
                 ArchivedRespirators = listOfRespirators.ToList();
