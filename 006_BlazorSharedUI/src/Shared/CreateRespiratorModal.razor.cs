@@ -477,10 +477,8 @@ namespace BlazorSharedUI.Shared
                 var Orginfo = await ApiClient.Organization_GetCurrentOrgInfoAsync();
                 if (isEnteringNewManufacturer)
                 {
-                    // The result of manufacturer creation is ignored; if creation fails,
-                    // manufacturerId stays at its old value and the respirator may be saved under
-                    // the previously selected manufacturer.
-                    await HandleManufacturerCreation(Orginfo);
+                    // If manufacturer creation fails, nothing is saved and false is returned.
+                    if (!await HandleManufacturerCreation(Orginfo)) return result;
                 }
                 // If the chosen id is not in the loaded list, no update is sent and false is
                 // returned without setting errorType, so the message shown uses whatever errorType
@@ -559,9 +557,8 @@ namespace BlazorSharedUI.Shared
 
                 if (isEnteringNewManufacturer)
                 {
-                    // The returned bool is not checked; a failed creation leaves manufacturerId
-                    // unchanged, and the lookup below decides whether anything is saved.
-                    await HandleManufacturerCreation(Orginfo);
+                    // A failed creation returns false without saving anything.
+                    if (!await HandleManufacturerCreation(Orginfo)) return result;
                 }
 
                 // A missing match returns false without setting errorType, so the displayed
@@ -662,6 +659,7 @@ namespace BlazorSharedUI.Shared
                 {
                     logger.Error(ex, ex.Message);
                     Console.WriteLine(ex.Message);
+                    errorType = ErrorMessageCreateRespriator.Default;
                 }
             }
 
