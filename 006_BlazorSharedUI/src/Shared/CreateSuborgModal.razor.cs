@@ -260,10 +260,18 @@ public class CreateSuborgModal : ComponentBase
     private async Task LoadLogoPreview(InputFileChangeEventArgs e)
     {
         LogoFileUploaded = e.File;
-        var jsStreamRef = new DotNetStreamReference(LogoFileUploaded.OpenReadStream(512000));
-        // The preview is set before the upload starts, so the user sees the image even if the
-        // upload later fails.
-        await JS.InvokeVoidAsync("setImage", "image", jsStreamRef);
+        try
+        {
+            var jsStreamRef = new DotNetStreamReference(LogoFileUploaded.OpenReadStream(512000));
+            // The preview is set before the upload starts, so the user sees the image even if the
+            // upload later fails.
+            await JS.InvokeVoidAsync("setImage", "image", jsStreamRef);
+        }
+        catch (Exception ex)
+        {
+            logger.Debug(ex.Message);
+            return;
+        }
 
         
         // An upload failure is logged at Debug level only; SubOrgModelLogoID keeps its previous
