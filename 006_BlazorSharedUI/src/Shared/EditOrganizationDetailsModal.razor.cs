@@ -53,6 +53,12 @@ namespace BlazorSharedUI.Shared
         protected string company { get; set; } = "";
         protected string employeeId { get; set; } = "";
         protected string location { get; set; } = "";
+        protected string language { get; set; } = "";
+        protected string maxTeamLogins { get; set; } = "";
+        protected string maxOrganizations { get; set; } = "";
+        protected string maxSimultaneousDevices { get; set; } = "";
+        protected string apiAccess { get; set; } = "";
+        protected string reportCustomization { get; set; } = "";
         protected DateTime lastTestDate { get; set; } = DateTime.Today;
         protected DateTime nextDueDate { get; set; } = DateTime.Today;
         protected string departmentId { get; set; } = "";
@@ -155,12 +161,12 @@ namespace BlazorSharedUI.Shared
             AddTextField(builder, 13, "lastName", SharedLoc["Location"], lastName, value => lastName = value);
             AddTextField(builder, 14, "company", SharedLoc["Membership"], company, value => company = value);
             AddTextField(builder, 15, "employeeId", SharedLoc["Employee Records"], employeeId, value => employeeId = value);
-            AddTextField(builder, 16, "employeeId", SharedLoc["Language"], employeeId, value => employeeId = value);
-            AddTextField(builder, 17, "employeeId", SharedLoc["Max Team Logins"], employeeId, value => employeeId = value);
-            AddTextField(builder, 18, "employeeId", SharedLoc["Max Organizations"], employeeId, value => employeeId = value);
-            AddTextField(builder, 19, "employeeId", SharedLoc["Max Simultaneous Devices"], employeeId, value => employeeId = value);
-            AddTextField(builder, 20, "employeeId", SharedLoc["3rd Party API Access"], employeeId, value => employeeId = value);
-            AddTextField(builder, 21, "employeeId", Loc["Fit Test Report Customization"], employeeId, value => employeeId = value);
+            AddTextField(builder, 16, "language", SharedLoc["Language"], language, value => language = value);
+            AddTextField(builder, 17, "maxTeamLogins", SharedLoc["Max Team Logins"], maxTeamLogins, value => maxTeamLogins = value);
+            AddTextField(builder, 18, "maxOrganizations", SharedLoc["Max Organizations"], maxOrganizations, value => maxOrganizations = value);
+            AddTextField(builder, 19, "maxSimultaneousDevices", SharedLoc["Max Simultaneous Devices"], maxSimultaneousDevices, value => maxSimultaneousDevices = value);
+            AddTextField(builder, 20, "apiAccess", SharedLoc["3rd Party API Access"], apiAccess, value => apiAccess = value);
+            AddTextField(builder, 21, "reportCustomization", Loc["Fit Test Report Customization"], reportCustomization, value => reportCustomization = value);
 
             builder.OpenElement(22, "div");
             builder.AddAttribute(23, "class", "form-group");
