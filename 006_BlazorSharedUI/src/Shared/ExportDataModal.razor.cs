@@ -126,7 +126,15 @@ namespace BlazorSharedUI.Shared
                 CleanCopy = clean,
             };
 
-            var res = await ApiClient.Import_ExportDataAsMfdbAsync(exportDataModel);
+            FileResponse res = null;
+            try
+            {
+                res = await ApiClient.Import_ExportDataAsMfdbAsync(exportDataModel);
+            }
+            catch (Exception ex)
+            {
+                logger.Error(ex, ex.ToString());
+            }
 
             // A null response clears the spinner and shows an error dialog. The export dialog
             // stays open so the user can try again.
