@@ -194,11 +194,18 @@ public class FitTestReportModal : ComponentBase
     {
         if (fitTestReport != null && string.IsNullOrEmpty(fitTestReport.PersonIdNumber))
         {
-            var person = await ApiClient.Person_GetAsync(fitTestReport.PersonId);
-            fitTestReport.PersonIdNumber = person.IdNumber;
-            // Without this call, the first render would keep showing the empty Employee ID until
-            // some other event re-rendered the modal.
-            StateHasChanged();
+            try
+            {
+                var person = await ApiClient.Person_GetAsync(fitTestReport.PersonId);
+                fitTestReport.PersonIdNumber = person?.IdNumber;
+                // Without this call, the first render would keep showing the empty Employee ID until
+                // some other event re-rendered the modal.
+                StateHasChanged();
+            }
+            catch (Exception e)
+            {
+                logger.Error(e, e.ToString());
+            }
         }
     }
 
