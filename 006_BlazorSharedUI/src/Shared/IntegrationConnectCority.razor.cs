@@ -209,18 +209,36 @@ namespace BlazorSharedUI.Shared
 
         /// <summary>
         /// The first StateHasChanged renders the in-progress state before the await; the second
-        /// renders the result. If the call throws, VerifyInProgress stays true and IsKeyValid keeps
-        /// its earlier value.
+        /// renders the result. If the call throws, VerifyInProgress is cleared and the key is shown
+        /// as not valid.
         /// </summary>
         private async Task OnVerifyClicked()
         {
             VerifyInProgress = true;
             StateHasChanged();
-            var result = await ApiClient.Integration_VerifyCorityKeyAsync(Model.ApiUrl, Model.ApiKey);
-            // A result that arrives after the user has edited a field still overwrites the reset
-            // made by that edit.
-            IsKeyValid = result;
-            VerifyInProgress = false;
+            var url = Model.ApiUrl;
+            var key = Model.ApiKey;
+            try
+            {
+                var result = await ApiClient.Integration_VerifyCorityKeyAsync(url, key);
+                // A result for values the user has since edited is discarded, keeping the reset
+                // made by that edit.
+                if (Model.ApiUrl == url && Model.ApiKey == key)
+                {
+                    IsKeyValid = result;
+                }
+            }
+            catch (Exception)
+            {
+                if (Model.ApiUrl == url && Model.ApiKey == key)
+                {
+                    IsKeyValid = false;
+                }
+            }
+            finally
+            {
+                VerifyInProgress = false;
+            }
             StateHasChanged();
         }
 
