@@ -254,9 +254,9 @@ namespace BlazorSharedUI.Shared
                 builder.OpenComponent<CustomFieldDetails>(112);
                 builder.AddAttribute(113, "questionAnswerPair", dict);
                 builder.AddAttribute(114, "PersonId", person.Id);
-                // isEditMode gets the opposite of isEditing. In edit mode, where isEditing is
-                // true, CustomFieldDetails therefore receives false.
-                builder.AddAttribute(115, "isEditMode", !isEditing);
+                // isEditMode follows isEditing. In edit mode, where isEditing is
+                // true, CustomFieldDetails therefore receives true.
+                builder.AddAttribute(115, "isEditMode", isEditing);
                 builder.CloseComponent();
                 builder.CloseElement();
             }
