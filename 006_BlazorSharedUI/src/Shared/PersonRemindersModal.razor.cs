@@ -229,9 +229,9 @@ namespace BlazorSharedUI.Shared
         }
 
         /// <summary>
-        /// Saves only after validation passes. With both channels allowed, result holds only the
-        /// phone outcome, so a failed email save is still followed by a close when the phone save
-        /// succeeds. If neither channel is allowed, result stays false and a generic error shows.
+        /// Saves only after validation passes. With both channels allowed, result is true only when
+        /// both saves succeed, so a failed email save keeps the dialog open. If neither channel is
+        /// allowed, result stays false and a generic error shows.
         /// </summary>
         private async Task Save()
         {
@@ -243,7 +243,8 @@ namespace BlazorSharedUI.Shared
                     result = await SaveEmail();
 
                 if (orgReminders.CommunicationMethods.HasFlag(ReminderCommunicationMethods.Sms))
-                    result = await SavePhone();
+                    result = await SavePhone() &&
+                        (result || !orgReminders.CommunicationMethods.HasFlag(ReminderCommunicationMethods.Email));
             }
 
             if (result)
