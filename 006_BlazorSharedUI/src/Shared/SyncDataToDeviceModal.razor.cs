@@ -156,7 +156,15 @@ namespace BlazorSharedUI.Shared
                 CleanCopy = cleanCopy
             };
 
-            var response = await ApiClient.Import_ExportDataAsMfdbAsync(exportModel);
+            FileResponse response = null;
+            try
+            {
+                response = await ApiClient.Import_ExportDataAsMfdbAsync(exportModel);
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex.Message);
+            }
 
             if(response == null)
             {
