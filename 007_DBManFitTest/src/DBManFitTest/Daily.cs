@@ -27,7 +27,7 @@ namespace DBManFitTest
             get
             {
                 if (Date != null)
-                    return new DateTimeOffset((DateTime)Date).ToUnixTimeMilliseconds();
+                    return new DateTimeOffset(((DateTime)Date).Kind == DateTimeKind.Unspecified ? DateTime.SpecifyKind((DateTime)Date, DateTimeKind.Utc) : (DateTime)Date).ToUnixTimeMilliseconds();
 
                 return 0;
             }
