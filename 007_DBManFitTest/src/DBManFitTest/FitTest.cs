@@ -168,8 +168,8 @@ namespace DBManFitTest
             }
             set
             {
-                // The result has Kind Unspecified and holds the UTC clock value.
-                TestDate = DateTimeOffset.FromUnixTimeMilliseconds(value).DateTime;
+                // The result has Kind Utc and holds the UTC clock value.
+                TestDate = DateTimeOffset.FromUnixTimeMilliseconds(value).UtcDateTime;
             }
         }
         /// <summary>
