@@ -272,6 +272,7 @@ namespace DBManFitTest
         public DateTimeConverter_yMdHms()
         {
             DateTimeFormat = "yyyy-MM-dd HH:mm:ss";
+            Culture = System.Globalization.CultureInfo.InvariantCulture;
         }
     }
 
@@ -283,6 +284,7 @@ namespace DBManFitTest
         public DateTimeConverter_yMd()
         {
             DateTimeFormat = "yyyy-MM-dd";
+            Culture = System.Globalization.CultureInfo.InvariantCulture;
         }
     }
 
@@ -294,6 +296,7 @@ namespace DBManFitTest
         public DateTimeConverter_Hm()
         {
             DateTimeFormat = "HH:mm";
+            Culture = System.Globalization.CultureInfo.InvariantCulture;
         }
     }
 }

@@ -79,7 +79,7 @@ namespace DBManFitTest
 
             if (value is DateTime)
             {
-                strTimeValue = ((DateTime)value).ToString(format);
+                strTimeValue = ((DateTime)value).ToString(format, CultureInfo.InvariantCulture);
             }
             else
             {
