@@ -91,14 +91,18 @@ namespace DBManFitTest
 
         public object Clone()
         {
-            // This copy sets only the fields listed here. Respirator, MaskSize, the Custom label
-            // and data pairs and IsSelected take their defaults. The copy also starts with no
-            // PropertyChanged subscribers.
+            // This copy sets only the fields listed here. IsSelected takes its default. The copy
+            // also starts with no PropertyChanged subscribers.
             return new People() { FirstName = this.FirstName, MiddleName = this.MiddleName, LastName = this.LastName, 
                                   IdNumber = this.IdNumber, Company = this.Company, Location = this.Location,
                                   PeopleNote = this.PeopleNote, Inactive = this.Inactive, DueDate = this.DueDate,
                                   TestDate = this.TestDate, MedicalClearance = this.MedicalClearance,
-                                  LocalTempVal = this.LocalTempVal
+                                  LocalTempVal = this.LocalTempVal,
+                                  Respirator = this.Respirator, MaskSize = this.MaskSize,
+                                  Custom1Label = this.Custom1Label, Custom1Data = this.Custom1Data,
+                                  Custom2Label = this.Custom2Label, Custom2Data = this.Custom2Data,
+                                  Custom3Label = this.Custom3Label, Custom3Data = this.Custom3Data,
+                                  Custom4Label = this.Custom4Label, Custom4Data = this.Custom4Data
                                   };
         }
     }
