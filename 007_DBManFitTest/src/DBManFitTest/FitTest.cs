@@ -10,7 +10,7 @@ namespace DBManFitTest
     /// exercises with their samples, exclusions, fit factors and pass flags, plus the overall
     /// result.
     /// </summary>
-    public class FitTest : ICloneable
+    public class FitTest : ICloneable, INotifyPropertyChanged
     {
         /// <summary>
         /// Selection state only, for the UI. It is not written to JSON.

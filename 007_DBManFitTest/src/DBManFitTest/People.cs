@@ -7,7 +7,7 @@ namespace DBManFitTest
     /// <summary>
     /// Record for one person being tested. It can be written to JSON and copied.
     /// </summary>
-    public class People : ICloneable
+    public class People : ICloneable, INotifyPropertyChanged
     {
         /// <summary>
         /// Selection state only, for the UI. It is not written to JSON.

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 
 namespace DBManFitTest;
 
-public class Respirator : ICloneable
+public class Respirator : ICloneable, INotifyPropertyChanged
 {
     /// <summary>
     /// Together with JsonIgnore on IsSelected, this keeps UI selection state out of the exported
