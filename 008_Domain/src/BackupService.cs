@@ -65,6 +65,10 @@ public class BackupService
     public bool CopyDbandFiles()
     {
         bool exceptionOccurred = true;
+        if (!File.Exists(sourceFilePathOld))
+        {
+            return exceptionOccurred;
+        }
         // The database is copied into a temp folder first, and the copy is what goes into the file
         // list.
         string tempDB = CreateTempDBToCopy(dbPathOld, sourceFilePathOld);
@@ -154,9 +158,15 @@ public class BackupService
     {
         DeleteMostOutdatedArchive();
         string tempDB = CreateTempDBToCopy(dbPath, sourceFilePath);
-        List<string> dbFilesToInclude = GetFilesToInclude(dbPath, tempDB);
-        ZipFolder(dbPath, dbFilesToInclude, version + 1);
-        DeleteDirectoryAndContents(tempDB);
+        try
+        {
+            List<string> dbFilesToInclude = GetFilesToInclude(dbPath, tempDB);
+            ZipFolder(dbPath, dbFilesToInclude, version + 1);
+        }
+        finally
+        {
+            DeleteDirectoryAndContents(tempDB);
+        }
     }
 
     /// <summary>
@@ -228,14 +238,13 @@ public class BackupService
     }
 
     /// <summary>
-    /// File.Copy without overwrite fails if a copy is already in the temp folder, for example one
-    /// left over from an earlier run.
+    /// Overwrites a copy left in the temp folder, for example by an earlier run that failed.
     /// </summary>
     private string CreateTempDBToCopy(string destinationPath, string sourcePath)
     {
         Directory.CreateDirectory(destinationPath + @"\TempDBFolder\");
         string destinationFilePath = Path.Combine(destinationPath + @"\TempDBFolder\", Path.GetFileName(sourcePath));
-        File.Copy(sourcePath, destinationFilePath);
+        File.Copy(sourcePath, destinationFilePath, true);
         return destinationFilePath;
     }
 
