@@ -77,7 +77,7 @@ namespace Domain.Services
                 if (field != null)
                 {
                     model.Id = field.Id;
-                    model.OrgId = field.Id;
+                    model.OrgId = field.OrganizationId;
                     model.ShortName = field.ShortName;
                     model.Increment = field.Increment;
                     model.Prompt = field.Prompt;
@@ -104,7 +104,7 @@ namespace Domain.Services
             if (field != null)
             {
                 model.Id = field.Id;
-                model.OrgId = field.Id;
+                model.OrgId = field.OrganizationId;
                 model.ShortName = field.ShortName;
                 model.Increment = field.Increment;
                 model.Prompt = field.Prompt;
@@ -181,7 +181,7 @@ namespace Domain.Services
         public async Task UpdateOption(ManageFieldModel field, ManageFieldOptionModel fieldOption, CancellationToken ct)
         {
             int optionId = fieldOption.ManageFieldOptionId;
-            CustomField? dbField = await DbContext.CustomFields.FindAsync(new object[] { field.OrgId }, ct);
+            CustomField? dbField = await DbContext.CustomFields.FindAsync(new object[] { field.Id }, ct);
             if (dbField != null)
             {
                 CustomFieldOption? option = dbField.Options.Where(o => o.CustomFieldId == optionId).First();
@@ -249,7 +249,7 @@ namespace Domain.Services
             ManageFieldModel manageFieldModel = new ManageFieldModel();
             if (answer != null)
             {
-                answerModel.ManageFieldID = answer.Id;
+                answerModel.ManageFieldID = answer.CustomFieldId;
                 answerModel.PersonId = answer.PersonId;
                 answerModel.Value = answer.Value;
                 if (answer.CustomField != null)
@@ -315,7 +315,7 @@ namespace Domain.Services
             {
                 // First throws InvalidOperationException when no option in the loaded Options
                 // matches.
-                CustomFieldOption option = field.Options.Where(o => o.CustomFieldId == optionId).First();
+                CustomFieldOption option = field.Options.Where(o => o.Id == optionId).First();
                 DbContext.CustomFieldOptions.Remove(option);
                 await DbContext.SaveChangesAsync();
             }
