@@ -44,9 +44,9 @@ namespace Domain.Services.FileService
             }
             catch (Exception exc)
             {
-                // A write failure is only logged; the row below is still saved, pointing at a file
-                // that may not exist.
+                // A write failure is logged and rethrown, so no row is saved for it.
                 logger.Error(exc, exc.Message);
+                throw;
             }
 
             var entity = new UploadedFile
