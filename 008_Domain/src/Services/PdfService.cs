@@ -318,12 +318,13 @@ public class PdfService : BaseService
             // Direct content is drawn on the current page apart from the table flow, so it ends up
             // on the same page as this report.
             PdfContentByte directContentTest = writer.DirectContent;
-            directContentTest.SetLineWidth(15); // Thicker cut lines
+            directContentTest.SetLineWidth(1); // Cut lines, as on the stand-alone card
             directContentTest.SetColorStroke(BaseColor.Black);
             // The card area starts 2.65 in from the left: 2.3 * 72 + 0.35 * 72 = 190.8 pt. It is
             // drawn at y 57.6 pt and is 234 x 136.8 pt, so its top is at 194.4 pt, near the bottom
             // of the Letter page.
             directContentTest.Rectangle(2.3f * ppi + ppi * .35f, 0.8f * ppi, 3.25f * ppi, 1.9f * ppi); // Example rectangle
+            directContentTest.Stroke();
 
             // create additional content for a note after the table
             AddFitTestCardContent(directContentTest, fittests, person, 2.3f * ppi + ppi * .35f, 2.8f * ppi, false);
