@@ -390,7 +390,7 @@ namespace Domain.Services
             foreach (var e in selectModels)
             {
                 var m = await GetFromModel(e.Id, ct);
-                if(m != null)
+                if(m != null && m.Id != 0)
                 {
                     models.Add(m);
                 }
