@@ -154,7 +154,10 @@ namespace Domain.Services
         /// </summary>
         public async Task AddReminderToQueue(RemindPersonModel model)
         {
-            reminderQueue.Add(model);
+            lock (reminderQueue)
+            {
+                reminderQueue.Add(model);
+            }
         }
 
         public async Task SendRemindersFromQueue()
