@@ -29,6 +29,7 @@ namespace Domain.Services
 
         public async Task<bool> ImportRespiratorsList(int? tenantId, List<ImportRespiratorsModel> respirators)
         {
+            bool allSaved = true;
             foreach (var respirator in respirators)
             {
                 // Check if manufacturer exists
@@ -81,12 +82,13 @@ namespace Domain.Services
                     catch (Exception ex)
                     {
                         Console.WriteLine(ex.ToString());
+                        allSaved = false;
                     }
 
                 }
             }
 
-            return true;
+            return allSaved;
         }
 
 
@@ -464,6 +466,7 @@ namespace Domain.Services
             {
                 return false;
             }
+            manufacturer.Name = model.Name;
             return await UpdateManufacturerEntity(manufacturer, ct);
         }
 
