@@ -35,9 +35,8 @@ public class TwilioSmsService
 
         foreach (var person in personsWithSmsReminders)
         {
-            // Takes the first SMS method, which is not required to be the enabled one checked
-            // above.
-            var toNumber = new PhoneNumber(person.CommunicationMethods.First(cm => cm.Type == CommunicationMethodType.SMS).Value);
+            // Takes the first enabled SMS method, matching the check above.
+            var toNumber = new PhoneNumber(person.CommunicationMethods.First(cm => cm.Type == CommunicationMethodType.SMS && cm.Enabled).Value);
             // The language comes from the first person in the whole list, so every message in the
             // batch uses it.
             var language = Localization.FindClosestLanguage(personsToRemind[0].OrgLanguage);
