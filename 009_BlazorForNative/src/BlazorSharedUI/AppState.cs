@@ -657,8 +657,11 @@ namespace BlazorSharedUI {
 					// Reset the stream position to the beginning
 					memoryStream.Position = 0;
 
-					// Convert the stream to a System.Drawing.Image
-					return System.Drawing.Image.FromStream(memoryStream);
+					// Convert the stream to a System.Drawing.Image that does not depend on the stream
+					using (System.Drawing.Image streamImage = System.Drawing.Image.FromStream(memoryStream))
+					{
+						return new Bitmap(streamImage);
+					}
 				}
 			}
 			catch (Exception ex)
