@@ -1841,7 +1841,7 @@ public class NativeAPIClient(
         {
             CurrentTenant = new TenantSelectModel
             {
-                Name = tenant_detail.TopOrg.Name,
+                Name = tenant_detail?.TopOrg.Name,
                 Id = currentorg.TenantId.GetValueOrDefault(),
                 TopLevelOrgId = currentorg.TenantId.GetValueOrDefault(),
                 CurrentOrganization = new OrganizationSelectModel
