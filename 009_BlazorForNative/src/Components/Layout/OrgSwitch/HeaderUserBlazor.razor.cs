@@ -17,7 +17,7 @@ namespace BlazorForNative.Components.Layout.OrgSwitch;
 /// Header organization switcher. It lists the current tenant, then its sub-organizations, plus a
 /// reload button. It re-renders on org changes and on every navigation.
 /// </summary>
-public class HeaderUserBlazor : ComponentBase
+public class HeaderUserBlazor : ComponentBase, System.IDisposable
 {
 	[Inject] private IStringLocalizer<SharedResource> SharedLoc { get; set; }
 
@@ -83,13 +83,12 @@ public class HeaderUserBlazor : ComponentBase
 		builder.AddAttribute(20, "class", "col");
 		builder.OpenElement(21, "div");
 		builder.AddAttribute(22, "class", "row");
-		// This dereferences CurrentTenant.CurrentOrganization with no null check. Only
-		// CurrentUserInfoModel is checked.
+		// CurrentTenant and CurrentOrganization may be missing, so they are read null-safely.
 		if (!AppState.IsAdminPage() && AppState.CurrentUserInfoModel != null)
 		{
 			builder.OpenElement(23, "span");
 			builder.AddAttribute(24, "class", "text-melnelix-blue text-nowrap");
-			builder.AddContent(25, AppState.CurrentUserInfoModel.CurrentTenant.CurrentOrganization.Name);
+			builder.AddContent(25, AppState.CurrentUserInfoModel.CurrentTenant?.CurrentOrganization?.Name);
 			builder.CloseElement();
 		}
 		builder.CloseElement();
@@ -115,7 +114,7 @@ public class HeaderUserBlazor : ComponentBase
 				var tenant = AppState.CurrentUserInfoModel.CurrentTenant;
 				// Compares the tenant's own Id with the current organization's Id. When they
 				// match, the tenant row renders as the active, non-clickable entry.
-				if (tenant.Id == AppState.CurrentUserInfoModel.CurrentTenant.CurrentOrganization.Id)
+				if (tenant.Id == AppState.CurrentUserInfoModel.CurrentTenant.CurrentOrganization?.Id)
 				{
 					builder.OpenElement(32, "li");
 					builder.OpenElement(33, "h6");
@@ -150,7 +149,7 @@ public class HeaderUserBlazor : ComponentBase
 						continue;
 					}
 
-					if (org.Id == AppState.CurrentUserInfoModel.CurrentTenant.CurrentOrganization.Id)
+					if (org.Id == AppState.CurrentUserInfoModel.CurrentTenant.CurrentOrganization?.Id)
 					{
 						builder.OpenElement(45, "li");
 						builder.OpenElement(46, "a");
@@ -200,7 +199,7 @@ public class HeaderUserBlazor : ComponentBase
 	}
 
 	/// <summary>
-	/// Handlers are subscribed here but never unsubscribed in the code shown. User info is loaded
+	/// Handlers are subscribed here and unsubscribed in Dispose. User info is loaded
 	/// only if it is not already present.
 	/// </summary>
 	protected override async Task OnInitializedAsync()
@@ -209,6 +208,13 @@ public class HeaderUserBlazor : ComponentBase
 		AppState.OrgSwitcherUpdated += RefreshComponent;
 		Nav.LocationChanged += LocationChanged;
 		await AppState.GetUserInfoIfNull();
+	}
+
+	public void Dispose()
+	{
+		AppState.OrgIdUpdated -= RefreshComponent;
+		AppState.OrgSwitcherUpdated -= RefreshComponent;
+		Nav.LocationChanged -= LocationChanged;
 	}
 
 
