@@ -319,7 +319,7 @@ public class NativeSerialHandler : ISerialHandler
 
     public string Name()
     {
-        return m_Port.ToString();
+        return m_Port.PortName;
     }
 
     public DeviceConnectionType ConnectionType()
