@@ -21,5 +21,13 @@ public class BackupTests
         Assert.Equal(afterStart + 1, Archives());
         using var zip = System.IO.Compression.ZipFile.OpenRead(Path.Combine(db.ZipDir, $"Archive{afterStart + 1}.zip"));
         Assert.Contains(zip.Entries, e => e.Name == "Melnelix.db");
+
+        // A backup that fails on the way leaves nothing behind that stops the next one.
+        var next = Path.Combine(db.ZipDir, $"Archive{afterStart + 2}.zip");
+        Directory.CreateDirectory(next);
+        db.Backup.CreateBackup(true);
+        Directory.Delete(next);
+        db.Backup.CreateBackup(true);
+        Assert.True(File.Exists(next));
     }
 }

@@ -19,9 +19,13 @@ public class ProtocolTests
         Assert.True(created.Custom);
         Assert.Equal(new[] { "Normal breathing", "Bending" }, created.Exercises!.OrderBy(e => e.Order).Select(e => e.Name));
         Assert.Equal(17, (await db.Get<ProtocolService>().ListOfModels(ct)).Count);
+        var organizations = db.Get<OrganizationService>();
+        var settings = await organizations.GetSettings(1, ct);
+        settings.SelectedProtocols = settings.SelectedProtocols!.Append(new SelectProtocolModel { Id = id }).ToList();
+        await organizations.UpdateSettings(settings, ct);
 
         Assert.False(await protocols.SoftDelete(1, ct));
         Assert.True(await protocols.SoftDelete(id, ct));
-        Assert.DoesNotContain(await db.Get<ProtocolService>().ListOfModelsForOrg(1, ct), p => p.Id == id);
+        Assert.DoesNotContain(await db.Get<ProtocolService>().ListOfModelsForOrg(1, ct), p => p.Id == id || p.Id == 0);
     }
 }

@@ -214,6 +214,16 @@ public class DeviceJobTests(ProgramStart program) : IDisposable
         var graphed = Graphed().Count();
         await Task.Delay(1500);
         Assert.Equal(graphed, Graphed().Count());
+
+        // Leaving the page while it runs, and confirming, ends the run and frees the organization switch.
+        Press(page, "Start");
+        page.WaitForAssertion(() => Assert.True(Graphed().Count() > graphed), TimeSpan.FromSeconds(40));
+        ui.JSInterop.Setup<bool>("confirm", _ => true).SetResult(true);
+        await page.InvokeAsync(() => ui.Services.GetRequiredService<NavigationManager>().NavigateTo("/people"));
+        page.WaitForAssertion(() => Assert.False(ui.Services.GetRequiredService<IAppState>().orgSwitchIsDisabled), TimeSpan.FromSeconds(10));
+        graphed = Graphed().Count();
+        await Task.Delay(1500);
+        Assert.Equal(graphed, Graphed().Count());
     }
 
     /// <summary>The validation check saved for the device, as the validation history lists it.</summary>

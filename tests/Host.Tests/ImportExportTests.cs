@@ -69,6 +69,9 @@ public class ImportExportTests(ProgramStart program) : IDisposable
         using var _ = ui;
         page.WaitForElement("button:contains('Begin Import')").Click();
         page.WaitForElement("#upload-file-input");
+        // More files than the page takes at once are refused, and the page is ready for the next choice.
+        page.FindComponent<InputFile>().UploadFiles(Enumerable.Range(0, 11).Select(i => InputFileContent.CreateFromText("{}", $"f{i}.mfdb")).ToArray());
+        page.WaitForAssertion(() => Assert.Empty(page.FindAll(".container-spinner")), TimeSpan.FromSeconds(10));
         // Once the file is checked the import moves on to its next step, which takes the file input away.
         try { page.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromText(Mfdb("U" + tag), "site.mfdb")); }
         catch (Bunit.Rendering.ComponentDisposedException) { }

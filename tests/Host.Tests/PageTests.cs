@@ -98,6 +98,8 @@ public class PageTests : IDisposable
 
         Wait(() => page.FindAll("button").First(b => b.TextContent.Contains("Carlos A" + tag)).Click());
         Wait(() => Assert.Contains("/persondetails/", nav.Uri));
+        // The answers are locked until Edit Details is pressed, as the rest of the card is.
+        Wait(() => Assert.True(page.FindAll("input#text").Count > 0 && page.FindAll("input#text").All(box => box.HasAttribute("disabled"))));
         Press("Edit Details");
         Fill("#location", "Plant " + tag);
         Fill("input#text", "B-" + tag);
@@ -240,6 +242,9 @@ public class PageTests : IDisposable
             Press("Save");
             Wait(() => Assert.Equal(first, page.Find("#firstname-input").GetAttribute("value")));
         }
+        // The operators added here are found by the search as well as the ones loaded with the page.
+        page.Find("input.multiselect-filter").Input(tag);
+        Wait(() => Assert.Equal(2, page.FindAll($"input[type=button][value$=' {tag}']").Count));
         Press("First " + tag);
         Upload("signature-input");
         Wait(() => page.Find("#signature-preview"));
@@ -279,6 +284,35 @@ public class PageTests : IDisposable
         Wait(() => Assert.Contains("FAIL", Row("D" + tag).TextContent));
         Press("Download CSV");
         Wait(() => Assert.Contains("D" + tag, (string)csv.Invocations.Single().Arguments[0]!));
+    }
+
+    [Fact]
+    public async Task DashboardFiltersByResultAndItsEndDateTakesInTheWholeDay()
+    {
+        // A home of its own, so that the one fit test on the dashboard is this passed one.
+        using var fresh = new ProgramStart();
+        using var session = fresh.Start();
+        var client = session.Services.GetRequiredService<BaseClientFactory>().GetClient();
+        var operatorId = await client.User_CreateUserAsync("Ann", "Operator", "");
+        var device = await client.RenneRix_CreateAsync(new ManageDeviceModel { SerialNumber = "D" + tag, Model = RenneRixModel.Limerick, ReportedFirmwareVersion = "Version 2.0.1" });
+        var person = await client.Person_CreateAsync(new ManagePersonModel { FirstName = "Eve", LastName = "T" + tag, Company = "Acme", Location = "" });
+        var protocol = (await client.Protocol_ListAsync()).First(p => p.Exercises.Count > 0);
+        var maker = (await client.Respirator_ListManufacturersAsync()).First(m => m.Name == "3M").Id;
+        await client.Respirator_CreateAsync(new RespiratorModel { _tenantId = (await client.Organization_GetCurrentOrgInfoAsync()).TenantId, ManufacturerId = maker,
+            Model = "R" + tag, Style = "Half", Description = "", FitFactorPassLevel = 100 });
+        await client.FitTest_CreateAsync(new CreateFitTest { PersonId = person.Id, OperatorId = operatorId, DeviceId = device.Id,
+            ProtocolId = protocol.Id, RespiratorId = (await client.Respirator_ListAsync()).First().Id, ExamDate = DateTimeOffset.Now, AverageAmbient = 4000,
+            OverallFitFactor = 120, MaskSize = "Medium", Notes = "", Exercises = protocol.Exercises.Select(e => new FitTestExerciseModel { ProtocolExerciseId = e.Id, FitFactor = 120, Pass = true }).ToList() });
+
+        var (view, dashboard, _) = ProgramUi.OpenAt(session.Services, new MemoryLocalStorage(), "/dashboard");
+        using var _ = view;
+        string Listed() => string.Concat(dashboard.FindAll("#datatable tbody").Select(t => t.TextContent));
+        dashboard.WaitForAssertion(() => Assert.Contains("T" + tag, Listed()), TimeSpan.FromSeconds(10));
+        dashboard.Find("#enddate").Change(DateTime.Today.ToString("yyyy-MM-dd"));
+        Assert.Contains("T" + tag, Listed());
+        dashboard.Find("#enddate").Change("");
+        dashboard.Find("#inputStatus").Change("2");
+        Assert.DoesNotContain("T" + tag, Listed());
     }
 
     [Fact]

@@ -73,6 +73,30 @@ public class SharedLibTests
             test.Exercises.Select(e => $"{e.ExternalProtocolExerciseId} {e.FitFactor} {e.Pass}"));
     }
 
+    [Fact]
+    public void Teldevia804xFitTestWithoutADateIsImportedOnAMachineAheadOfUtc()
+    {
+        var zone = Environment.GetEnvironmentVariable("TZ");
+        Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+        TimeZoneInfo.ClearCachedData();
+        try
+        {
+            var path = TempFile(".db");
+            using (var db = new TaldetraContext(path))
+            {
+                LegacyDb.Insert(db, typeof(People), new() { ["firstName"] = "Ann", ["lastName"] = "Lee", ["idNumber"] = "E1" });
+                LegacyDb.Insert(db, typeof(FitTest), new() { ["idNumber"] = "E1", ["maskManufacturer"] = "3M", ["maskModel"] = "8210", ["overallFf"] = 250.0 });
+            }
+            var test = Assert.Single(new TELDEVIA_804xImporter().Import(File("undated.db", System.IO.File.ReadAllBytes(path))).FitTests);
+            Assert.Equal(DateTimeOffset.MinValue, test.ExamDate);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TZ", zone);
+            TimeZoneInfo.ClearCachedData();
+        }
+    }
+
     [Theory]
     [InlineData("2023-04-05 10:11:12", 10)]
     [InlineData("2023-04-05", 0)]

@@ -1,3 +1,4 @@
+using System.Globalization;
 using BlazorSharedUI;
 using RenneRix;
 
@@ -68,5 +69,34 @@ public class SerialDeviceTests
         Assert.Equal([3000f, 2900f], received.Exercises.Select(e => e.AmbientSampleDensity));
         Assert.Equal([10f, 5f], received.Exercises.Select(e => e.MaskSampleDensity));
         Assert.Equal(["PINFO\r", "REMOTE1\r", "BV\r", "REMOTE0\r", "MACRO1,Normal Breathing,4,5,6,7\r", "REPORT7\r"], handler.Sent);
+    }
+
+    [Fact]
+    public async Task DensityIsReadWithItsDotUnderACommaCulture()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            var device = new SerialDevice(new DeviceSerialHandler(command => command == "F" ? "AF\r\n1234.5;5;00000000\r\n" : null));
+            await device.Connect();
+            Assert.Equal(1234.5, (await device.GetFData())!.Value.Density);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
+    public async Task AWaitThatTimesOutStopsPolling()
+    {
+        var device = new SerialDevice(new DeviceSerialHandler(_ => null));
+        var polls = 0;
+        Assert.False(await device.WaitUntil(() => Interlocked.Increment(ref polls) < 0, null, 5, 50));
+        await Task.Delay(100);
+        var afterTimeout = Volatile.Read(ref polls);
+        await Task.Delay(200);
+        Assert.Equal(afterTimeout, Volatile.Read(ref polls));
     }
 }
