@@ -17,11 +17,11 @@ namespace DBManFitTest
         /// </summary>
         private List<string> _dateTimeFormats = new List<string> { "yyyy-MM-dd HH:mm:ss" };
 
-        public MultiFormatDateConverter(string str1, string str2)
+        public MultiFormatDateConverter(string firstFormat, string secondFormat)
         {
-            // The order matters. str1 is tried first when reading, and it is the only format used
+            // The order matters. firstFormat is tried first when reading, and it is the only format used
             // when writing.
-            DateTimeFormats = new List<string> { str1, str2 };
+            DateTimeFormats = new List<string> { firstFormat, secondFormat };
         }
 
         public List<string> DateTimeFormats

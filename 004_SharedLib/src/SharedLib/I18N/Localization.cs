@@ -44,12 +44,12 @@ namespace SharedLib.I18N
             }
 
             // Normalize to avoid eventual problems
-            string normalizedRequestedHayStack = requestedLanguageCode.ToLowerInvariant();
+            string normalizedRequestedLanguageCode = requestedLanguageCode.ToLowerInvariant();
             // Normalize all the languages too
             List<string> normalizedSupportedLanguageCodes = supportedLanguageCodes.Select(s => s.ToLowerInvariant()).ToList();
 
             // First try to find a straight match
-            if (normalizedSupportedLanguageCodes.Contains(normalizedRequestedHayStack))
+            if (normalizedSupportedLanguageCodes.Contains(normalizedRequestedLanguageCode))
             {
                 // Returns the supported code in its configured casing. Exact matches are not
                 // cached.
@@ -60,7 +60,7 @@ namespace SharedLib.I18N
             CultureInfo requestedCultureInfo = null;
             try
             {
-                requestedCultureInfo = new CultureInfo(normalizedRequestedHayStack);
+                requestedCultureInfo = new CultureInfo(normalizedRequestedLanguageCode);
             }
             catch (CultureNotFoundException exc)
             {
