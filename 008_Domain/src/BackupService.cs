@@ -64,10 +64,10 @@ public class BackupService
     /// </summary>
     public bool CopyDbandFiles()
     {
-        bool exceptionOccurred = true;
+        bool copyFailed = true;
         if (!File.Exists(sourceFilePathOld))
         {
-            return exceptionOccurred;
+            return copyFailed;
         }
         // The database is copied into a temp folder first, and the copy is what goes into the file
         // list.
@@ -81,7 +81,7 @@ public class BackupService
         // and keeps the result true.
         if(!Directory.Exists(dbPath)){
             logger.Error("Failed to create Melnelix directory at Documents folder. Db will not be copied from appdata");
-            exceptionOccurred = true;
+            copyFailed = true;
         }
         else
         {
@@ -100,7 +100,7 @@ public class BackupService
                         // Overwrites any existing file of the same name at the destination.
                         File.Copy(file, destinationPath, true);
                         Console.WriteLine("File successfully copied.");
-                        exceptionOccurred = false;
+                        copyFailed = false;
                     }
                     catch (IOException ex)
                     {
@@ -112,7 +112,7 @@ public class BackupService
             // Removes the whole temp folder that holds the database copy.
             DeleteDirectoryAndContents(tempDB);
         }
-        return exceptionOccurred;
+        return copyFailed;
     }
 
     public void CreateBackup(bool isSchemaChange)

@@ -326,10 +326,10 @@ namespace Domain.Services
         /// </summary>
         public async Task<bool> DeleteAnswer(int id, CancellationToken ct)
         {
-            CustomFieldAnswer? field = await DbContext.CustomFieldAnswers.FindAsync(new object[] { id }, ct);
-            if (field != null)
+            CustomFieldAnswer? answer = await DbContext.CustomFieldAnswers.FindAsync(new object[] { id }, ct);
+            if (answer != null)
             {
-                DbContext.CustomFieldAnswers.Remove(field);
+                DbContext.CustomFieldAnswers.Remove(answer);
                 await DbContext.SaveChangesAsync();
                 return true;
             }
@@ -358,7 +358,7 @@ namespace Domain.Services
         public async Task<List<ManageFieldAnswerModel>> GetPersonAnswer(int personId, CancellationToken ct)
         {
             List<CustomFieldAnswer> answers = await DbContext.CustomFieldAnswers.Where(x => x.PersonId == personId).ToListAsync();
-            List<ManageFieldAnswerModel> model = new List<ManageFieldAnswerModel>();
+            List<ManageFieldAnswerModel> answerModels = new List<ManageFieldAnswerModel>();
             foreach(CustomFieldAnswer answer in answers)
             {
                 ManageFieldAnswerModel fieldAnswerModel = new ManageFieldAnswerModel();
@@ -367,9 +367,9 @@ namespace Domain.Services
                 fieldAnswerModel.Value = answer.Value;
                 fieldAnswerModel.ManageField = await GetCustomField(answer.CustomFieldId, ct);
 
-                model.Add(fieldAnswerModel);
+                answerModels.Add(fieldAnswerModel);
             }
-            return model;
+            return answerModels;
         }
 
         /// <summary>

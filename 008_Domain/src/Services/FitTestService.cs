@@ -25,14 +25,14 @@ namespace Domain.Services
             ProtocolService protocolService,
             IEmailService emailService,
             PdfService pdfService,
-            PersonService person,
+            PersonService personService,
             OrganizationService organizationService) : base(context, mapper)
         {
             Respirators = respiratorService;
             Protocols = protocolService;
             Emails = emailService;
             Pdf = pdfService;
-            this.personService = person;
+            this.personService = personService;
             this.orgService = organizationService;
         }
 
@@ -166,8 +166,7 @@ namespace Domain.Services
             fittestreport.CanBeSynced = test?.Person?.ExternalId != null;
             if (fittestreport.OperatorId != null)
             {
-                string operatorName = FirstName + " " + LastName;
-                fittestreport.OperatorName = operatorName;
+                fittestreport.OperatorName = FirstName + " " + LastName;
             }
             else
             {
@@ -361,8 +360,7 @@ namespace Domain.Services
                 fitTestReport.ShowOperatorSignature = showOperatorSignature;
                 MemoryStream ms = await Pdf.CreateFitTestReport(fitTestReport, orgId, ct);
                 EmailData data = new EmailData("mail@melnelix.app", creatorEmail, "", "", "", "", null, null, null);
-                string resp = await Emails.FitTestReport(data, recieverEmail, fitTestReport, ms, ct);
-                return resp;
+                return await Emails.FitTestReport(data, recieverEmail, fitTestReport, ms, ct);
             }
             return "Fit Test Null";
         }
@@ -371,8 +369,7 @@ namespace Domain.Services
         {
             MemoryStream ms = await Pdf.CreateBulkCombinedFitTestReport(models, orgId, ct);
             EmailData data = new EmailData("mail@melnelix.app", creatorEmail, "", "", "", "", null, null, null);
-            string resp = await Emails.CombinedPdfs(data, recieverEmail, ms, ct);
-            return resp;
+            return await Emails.CombinedPdfs(data, recieverEmail, ms, ct);
         }
     }
 }

@@ -1443,7 +1443,7 @@ namespace Domain.Services
                 PersonLastName = "",
                 OperatorName = fitTest.OperatorName,
                 RespiratorManufacturerName = "",
-                ProtocolName = fitTest.ExternalProtocolId.ToString(),
+                ProtocolName = fitTest.ExternalProtocolId,
                 AverageAmbient = fitTest.AverageAmbient,
                 ProtocolTestingPeriod = 0,
                 RespiratorFitFactorPassLevel = 0,
@@ -1515,63 +1515,51 @@ namespace Domain.Services
 
             if (exCount >= 1)
             {
-                var e1 = CreateProtocolExerciseModel(protocol.Exercise1, protocol.MaskSample1, protocol.Exclude1);
-                exercises.Add(e1);
+                exercises.Add(CreateProtocolExerciseModel(protocol.Exercise1, protocol.MaskSample1, protocol.Exclude1));
             }
             if (exCount >= 2)
             {
-                var e2 = CreateProtocolExerciseModel(protocol.Exercise2, protocol.MaskSample2, protocol.Exclude2);
-                exercises.Add(e2);
+                exercises.Add(CreateProtocolExerciseModel(protocol.Exercise2, protocol.MaskSample2, protocol.Exclude2));
             }
             if (exCount >= 3)
             {
-                var e3 = CreateProtocolExerciseModel(protocol.Exercise3, protocol.MaskSample3, protocol.Exclude3);
-                exercises.Add(e3);
+                exercises.Add(CreateProtocolExerciseModel(protocol.Exercise3, protocol.MaskSample3, protocol.Exclude3));
             }
             if (exCount >= 4)
             {
-                var e4 = CreateProtocolExerciseModel(protocol.Exercise4, protocol.MaskSample4, protocol.Exclude4);
-                exercises.Add(e4);
+                exercises.Add(CreateProtocolExerciseModel(protocol.Exercise4, protocol.MaskSample4, protocol.Exclude4));
             }
             if (exCount >= 5)
             {
-                var e5 = CreateProtocolExerciseModel(protocol.Exercise5, protocol.MaskSample5, protocol.Exclude5);
-                exercises.Add(e5);
+                exercises.Add(CreateProtocolExerciseModel(protocol.Exercise5, protocol.MaskSample5, protocol.Exclude5));
             }
             if (exCount >= 6)
             {
-                var e6 = CreateProtocolExerciseModel(protocol.Exercise6, protocol.MaskSample6, protocol.Exclude6);
-                exercises.Add(e6);
+                exercises.Add(CreateProtocolExerciseModel(protocol.Exercise6, protocol.MaskSample6, protocol.Exclude6));
             }
             if (exCount >= 7)
             {
-                var e7 = CreateProtocolExerciseModel(protocol.Exercise7, protocol.MaskSample7, protocol.Exclude7);
-                exercises.Add(e7);
+                exercises.Add(CreateProtocolExerciseModel(protocol.Exercise7, protocol.MaskSample7, protocol.Exclude7));
             }
             if (exCount >= 8)
             {
-                var e8 = CreateProtocolExerciseModel(protocol.Exercise8, protocol.MaskSample8, protocol.Exclude8);
-                exercises.Add(e8);
+                exercises.Add(CreateProtocolExerciseModel(protocol.Exercise8, protocol.MaskSample8, protocol.Exclude8));
             }
             if (exCount >= 9)
             {
-                var e9 = CreateProtocolExerciseModel(protocol.Exercise9, protocol.MaskSample9, protocol.Exclude9);
-                exercises.Add(e9);
+                exercises.Add(CreateProtocolExerciseModel(protocol.Exercise9, protocol.MaskSample9, protocol.Exclude9));
             }
             if (exCount >= 10)
             {
-                var e10 = CreateProtocolExerciseModel(protocol.Exercise10, protocol.MaskSample10, protocol.Exclude10);
-                exercises.Add(e10);
+                exercises.Add(CreateProtocolExerciseModel(protocol.Exercise10, protocol.MaskSample10, protocol.Exclude10));
             }
             if (exCount >= 11)
             {
-                var e11 = CreateProtocolExerciseModel(protocol.Exercise11, protocol.MaskSample11, protocol.Exclude11);
-                exercises.Add(e11);
+                exercises.Add(CreateProtocolExerciseModel(protocol.Exercise11, protocol.MaskSample11, protocol.Exclude11));
             }
             if (exCount >= 12)
             {
-                var e12 = CreateProtocolExerciseModel(protocol.Exercise12, protocol.MaskSample12, protocol.Exclude12);
-                exercises.Add(e12);
+                exercises.Add(CreateProtocolExerciseModel(protocol.Exercise12, protocol.MaskSample12, protocol.Exclude12));
             }
 
             protocolModel.Exercises = exercises;
@@ -1598,63 +1586,51 @@ namespace Domain.Services
 
             if(exCount >= 1)
             {
-                var e1 = CreateProtocolExerciseModel(fitTest.Exercise1, fitTest.MaskSample1, fitTest.Exclude1);
-                exercises.Add(e1);
+                exercises.Add(CreateProtocolExerciseModel(fitTest.Exercise1, fitTest.MaskSample1, fitTest.Exclude1));
             }
             if(exCount >= 2)
             {
-                var e2 = CreateProtocolExerciseModel(fitTest.Exercise2, fitTest.MaskSample2, fitTest.Exclude2);
-                exercises.Add(e2);
+                exercises.Add(CreateProtocolExerciseModel(fitTest.Exercise2, fitTest.MaskSample2, fitTest.Exclude2));
             }
             if(exCount >= 3)
             {
-                var e3 = CreateProtocolExerciseModel(fitTest.Exercise3, fitTest.MaskSample3, fitTest.Exclude3);
-                exercises.Add(e3);
+                exercises.Add(CreateProtocolExerciseModel(fitTest.Exercise3, fitTest.MaskSample3, fitTest.Exclude3));
             }
             if(exCount >= 4)
             {
-                var e4 = CreateProtocolExerciseModel(fitTest.Exercise4, fitTest.MaskSample4, fitTest.Exclude4);
-                exercises.Add(e4);
+                exercises.Add(CreateProtocolExerciseModel(fitTest.Exercise4, fitTest.MaskSample4, fitTest.Exclude4));
             }
             if(exCount >= 5)
             {
-                var e5 = CreateProtocolExerciseModel(fitTest.Exercise5, fitTest.MaskSample5, fitTest.Exclude5);
-                exercises.Add(e5);
+                exercises.Add(CreateProtocolExerciseModel(fitTest.Exercise5, fitTest.MaskSample5, fitTest.Exclude5));
             }
             if(exCount >= 6)
             {
-                var e6 = CreateProtocolExerciseModel(fitTest.Exercise6, fitTest.MaskSample6, fitTest.Exclude6);
-                exercises.Add(e6);
+                exercises.Add(CreateProtocolExerciseModel(fitTest.Exercise6, fitTest.MaskSample6, fitTest.Exclude6));
             }
             if(exCount >= 7)
             {
-                var e7 = CreateProtocolExerciseModel(fitTest.Exercise7, fitTest.MaskSample7, fitTest.Exclude7);
-                exercises.Add(e7);
+                exercises.Add(CreateProtocolExerciseModel(fitTest.Exercise7, fitTest.MaskSample7, fitTest.Exclude7));
             }
             if(exCount >= 8)
             {
-                var e8 = CreateProtocolExerciseModel(fitTest.Exercise8, fitTest.MaskSample8, fitTest.Exclude8);
-                exercises.Add(e8);
+                exercises.Add(CreateProtocolExerciseModel(fitTest.Exercise8, fitTest.MaskSample8, fitTest.Exclude8));
             }
             if(exCount >= 9)
             {
-                var e9 = CreateProtocolExerciseModel(fitTest.Exercise9, fitTest.MaskSample9, fitTest.Exclude9);
-                exercises.Add(e9);
+                exercises.Add(CreateProtocolExerciseModel(fitTest.Exercise9, fitTest.MaskSample9, fitTest.Exclude9));
             }
             if(exCount >= 10)
             {
-                var e10 = CreateProtocolExerciseModel(fitTest.Exercise10, fitTest.MaskSample10, fitTest.Exclude10);
-                exercises.Add(e10);
+                exercises.Add(CreateProtocolExerciseModel(fitTest.Exercise10, fitTest.MaskSample10, fitTest.Exclude10));
             }
             if(exCount >= 11)
             {
-                var e11 = CreateProtocolExerciseModel(fitTest.Exercise11, fitTest.MaskSample11, fitTest.Exclude11);
-                exercises.Add(e11);
+                exercises.Add(CreateProtocolExerciseModel(fitTest.Exercise11, fitTest.MaskSample11, fitTest.Exclude11));
             }
             if(exCount >= 12)
             {
-                var e12 = CreateProtocolExerciseModel(fitTest.Exercise12, fitTest.MaskSample12, fitTest.Exclude12);
-                exercises.Add(e12);
+                exercises.Add(CreateProtocolExerciseModel(fitTest.Exercise12, fitTest.MaskSample12, fitTest.Exclude12));
             }
 
             protocolModel.Exercises = exercises;
@@ -2106,9 +2082,9 @@ namespace Domain.Services
             var mfdbProtocol = new MfdbProtocol()
             {
                 ProtocolName = protocol?.Name ?? string.Empty,
-                AmbientPurge = (double?)protocol?.AmbientPurge,
-                AmbientSample = (double?)protocol?.AmbientSample,
-                MaskPurge = (double?)protocol?.MaskPurge,
+                AmbientPurge = protocol?.AmbientPurge,
+                AmbientSample = protocol?.AmbientSample,
+                MaskPurge = protocol?.MaskPurge,
                 //Not currently used anywhere
                 Model = "1234",
                 Period = protocol?.TestingPeriod,

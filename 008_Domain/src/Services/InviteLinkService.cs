@@ -69,16 +69,16 @@ namespace Domain.Services
                 // invite remains.
                 await DbContext.InviteLinks.AddAsync(m);
                 await DbContext.SaveChangesAsync();
-                var x = new EmailData("mail@app.example", creatorEmail, "", model.Name, model.Email, URLLink);
+                var emailData = new EmailData("mail@app.example", creatorEmail, "", model.Name, model.Email, URLLink);
                 // Only "NewCustomer" gets the customer email; any other type, including null, gets
                 // the team member email.
                 if (model.InviteType is not null && model.InviteType == "NewCustomer")
                 {
-                    await _emailService.NewCustomerInvite(x, org.Name);
+                    await _emailService.NewCustomerInvite(emailData, org.Name);
                 }
                 else
                 {
-                    await _emailService.TeamMemberOrgInvite(x, org.Name);
+                    await _emailService.TeamMemberOrgInvite(emailData, org.Name);
                 }
             }
             return guid_string;
@@ -164,7 +164,7 @@ namespace Domain.Services
 
         public async Task<InviteLinkDetailModel> InviteLink(string fname, string lname, string email, string subid, string guid, CancellationToken ct)
         {
-            int? userIdExists = null;
+            int? createdUserId = null;
             var invitelink = await DbContext.InviteLinks.Where(x => x.Link == guid).Include(l => l.Org).FirstOrDefaultAsync();
             if (invitelink is not null)
             {
@@ -173,8 +173,7 @@ namespace Domain.Services
                 if (invitelink.IsConsumed)
                 {
                     logger.Debug("Link has been consumed by this subid {subid}", subid);
-                    InviteLinkDetailModel model = new();
-                    return model;
+                    return new InviteLinkDetailModel();
                 }
 
                 // Invites expire 7 days after CreatedDate, the same cutoff the pending lists use
@@ -194,9 +193,9 @@ namespace Domain.Services
                     return new InviteLinkDetailModel();
                 }
 
-                // userIdExists starts as null, so this branch runs on every accepted link and
+                // createdUserId starts as null, so this branch runs on every accepted link and
                 // CreateUser is called even for a subid that may already have a user.
-                if (userIdExists is null)
+                if (createdUserId is null)
                 {
                     var user = new Domain.Models.User.CreateUserModel
                     {
@@ -211,12 +210,12 @@ namespace Domain.Services
 
                     // The id is read back by subid after creation. If it stays null, the link is
                     // not consumed and an empty model is returned.
-                    userIdExists = await _userService.getUserId(subid, ct);
+                    createdUserId = await _userService.getUserId(subid, ct);
                 }
 
-                if (userIdExists is not null)
+                if (createdUserId is not null)
                 {
-                    var userId = userIdExists.Value;
+                    var userId = createdUserId.Value;
                     // The link is marked consumed and saved before membership is added. If JoinOrg
                     // or AddSuperuser later fails, the link still stays consumed.
                     invitelink.IsConsumed = true;
@@ -269,11 +268,9 @@ namespace Domain.Services
                     return model;
                 }
 
-                InviteLinkDetailModel emptyModel = new();
-                return emptyModel;
+                return new InviteLinkDetailModel();
             }
-            InviteLinkDetailModel model2 = new();
-            return model2;
+            return new InviteLinkDetailModel();
         }
     }
 }

@@ -175,14 +175,13 @@ namespace Domain.Services
 		{
             var org = await DbContext.Organizations.Where(o => o.Id == orgId)
                                                    .FirstOrDefaultAsync();
-            OrgInfoModel response = new OrgInfoModel()
+            return new OrgInfoModel()
 			{
                 Id = orgId,
                 Name = org?.Name,
                 Location = org?.Location,
                 TenantId = org?._tenantId
             };
-            return response;
         }
 
 		public async Task<List<TeamMemberModel>> GetTeamMembers(int orgId)
@@ -272,23 +271,23 @@ namespace Domain.Services
 			List<SelectRespiratorModel> selectedRespirators = await GetSelectedRespiratorsForOrg(orgId);
 			List<SelectRespiratorModel> addRespirators = new List<SelectRespiratorModel>();
 
-            foreach (RespiratorModel newRespirators in newCopiesofRespirators)
+            foreach (RespiratorModel newRespirator in newCopiesofRespirators)
             {
 				// Only respirators already selected are swapped. A copy whose parent was not
 				// selected is ignored, so the selection never grows here.
-				SelectRespiratorModel? changedRespirator = selectedRespirators.Where(r => r.Id == newRespirators.ParentId).FirstOrDefault();
+				SelectRespiratorModel? changedRespirator = selectedRespirators.Where(r => r.Id == newRespirator.ParentId).FirstOrDefault();
                 if(changedRespirator != null)
 				{
                     selectedRespirators.Remove(changedRespirator);
                     SelectRespiratorModel selectNewRespirator = new SelectRespiratorModel()
                     {
-                        Id = newRespirators.Id,
-                        Model = newRespirators.Model,
-                        Style = newRespirators.Style,
-                        Description = newRespirators.Description,
-                        N95 = newRespirators.N95,
-                        Manufacturer = newRespirators.Manufacturer,
-                        ManufacturerName = newRespirators.Manufacturer.Name
+                        Id = newRespirator.Id,
+                        Model = newRespirator.Model,
+                        Style = newRespirator.Style,
+                        Description = newRespirator.Description,
+                        N95 = newRespirator.N95,
+                        Manufacturer = newRespirator.Manufacturer,
+                        ManufacturerName = newRespirator.Manufacturer.Name
                     };
                     addRespirators.Add(selectNewRespirator);
                 }
@@ -434,9 +433,9 @@ namespace Domain.Services
 		/// Stores nothing from the field model and only returns the current settings of its
 		/// organization.
 		/// </summary>
-		public async Task<ManageOrganization> AddCustomField(ManageFieldModel settingsModel, CancellationToken ct)
+		public async Task<ManageOrganization> AddCustomField(ManageFieldModel fieldModel, CancellationToken ct)
 		{
-            return await GetSettings(settingsModel.OrgId, ct);
+            return await GetSettings(fieldModel.OrgId, ct);
         }
 
         internal async Task<List<Organization>> List(CancellationToken ct)

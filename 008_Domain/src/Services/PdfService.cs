@@ -219,9 +219,7 @@ public class PdfService : BaseService
 
                     if (sigDownload != null)
                     {
-                        MemoryStream sigDS = sigDownload.FileStream;
-
-                        operatorSignatureImage = sigDS;
+                        operatorSignatureImage = sigDownload.FileStream;
                     }
                 }
             }
@@ -366,17 +364,17 @@ public class PdfService : BaseService
         // content drawn below.
         table.AddCell(cell);
 
-        PdfContentByte writer2 = writer.DirectContent;
+        PdfContentByte directContent = writer.DirectContent;
 
-        writer2.SetLineWidth(1); // Cut lines
-        writer2.SetColorStroke(BaseColor.Black);
+        directContent.SetLineWidth(1); // Cut lines
+        directContent.SetColorStroke(BaseColor.Black);
         // The cut rectangle starts at (1.944, 5.4) pt and is 234 x 136.8 pt, so its top edge is at
         // 142.2 pt, inside the 146.88 pt page height.
-        writer2.Rectangle(.027f * ppi, .075f * ppi, 3.25f * ppi, 1.9f * ppi); // Example rectangle, the height here needs to match the cell height defined above
-        writer2.Stroke();
+        directContent.Rectangle(.027f * ppi, .075f * ppi, 3.25f * ppi, 1.9f * ppi); // Example rectangle, the height here needs to match the cell height defined above
+        directContent.Stroke();
 
         //add data to the blank canvas above
-        AddFitTestCardContent(writer2, fitTests, person, 0.0275f * ppi, 2.05f * ppi);
+        AddFitTestCardContent(directContent, fitTests, person, 0.0275f * ppi, 2.05f * ppi);
 
         pdfDoc.Close();
         writer.Close();
@@ -389,7 +387,7 @@ public class PdfService : BaseService
     /// rowYPos) as the table's top-left corner in points. The table is six equal columns, 3.25 in
     /// (234 pt) wide, so it fits inside the 234 pt cut rectangle drawn by both callers.
     /// </summary>
-    private static void AddFitTestCardContent(PdfContentByte writer, List<FitTestReportModel> tests, ManagePersonModel person, float rowXPos, float rowYPos, bool fullWidth = false)
+    private static void AddFitTestCardContent(PdfContentByte canvas, List<FitTestReportModel> tests, ManagePersonModel person, float rowXPos, float rowYPos, bool fullWidth = false)
     {
         // create a 6 column table to hold two columns of data in two adjacent two-column tables
         PdfPTable table = new PdfPTable(6);
@@ -581,7 +579,7 @@ public class PdfService : BaseService
 
         // partially write the table:
         // select rows 0 through 3
-        table.WriteSelectedRows(0, 4, rowXPos, rowYPos, writer);
+        table.WriteSelectedRows(0, 4, rowXPos, rowYPos, canvas);
     }
 
     /// <summary>

@@ -139,7 +139,7 @@ namespace Domain.Services
             Person? person = await GetByEntityInOrg(orgId, id, ct);
             if(person != null)
             {
-                ManagePersonModel mp = new ManagePersonModel
+                return new ManagePersonModel
                 {
                     Id = person.Id,
                     FirstName = person.FirstName,
@@ -154,7 +154,6 @@ namespace Domain.Services
                     ExternalId = person.ExternalId,
                     Notes = person.Notes
                 };
-                return mp;
             }
             return null;
         }

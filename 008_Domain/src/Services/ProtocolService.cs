@@ -98,10 +98,10 @@ namespace Domain.Services
                         var indexStart = tmpName!.LastIndexOf('(') + 1;
                         var indexEnd = tmpName.Length - 1;
                         var stringNumber = tmpName.Substring(indexStart, indexEnd - indexStart);
-                        int numberAfterEquation;
-                        if (Int32.TryParse(stringNumber, out numberAfterEquation))
+                        int copyNumber;
+                        if (Int32.TryParse(stringNumber, out copyNumber))
                         {
-                            if (numberAfterEquation != number)
+                            if (copyNumber != number)
                             {
                                 break;
                             }
@@ -212,20 +212,20 @@ namespace Domain.Services
 
         public async Task<ProtocolExerciseModel> GetExerciseFromModel(int id, CancellationToken ct)
         {
-            var protocol = await GetExerciseEntity(id, ct);
+            var exercise = await GetExerciseEntity(id, ct);
             var model = new ProtocolExerciseModel();
-            if (protocol == null)
+            if (exercise == null)
             {
                 return model;
             }
-            model.Id = protocol.Id;
-            model.Name = protocol.Name;
-            model.MaskSample = protocol.MaskSample;
-            model.Exclude = protocol.Exclude;
-            model.AnimationKey = protocol.AnimationKey;
-            model.Description = protocol.Description;
-            model.ProtocolId = protocol.ProtocolId;
-            model.Order = protocol.Order;
+            model.Id = exercise.Id;
+            model.Name = exercise.Name;
+            model.MaskSample = exercise.MaskSample;
+            model.Exclude = exercise.Exclude;
+            model.AnimationKey = exercise.AnimationKey;
+            model.Description = exercise.Description;
+            model.ProtocolId = exercise.ProtocolId;
+            model.Order = exercise.Order;
             return model;
         }
 

@@ -28,8 +28,7 @@ namespace Domain.Services
             region.ExternalCode = regionModel.ExternalCode;
             // The database-generated key is copied back onto the incoming model, so the caller's
             // object is changed and returned.
-            int result = await CreateEntity(region, ct);
-            regionModel.Id = result;
+            regionModel.Id = await CreateEntity(region, ct);
 
             return regionModel;
         }

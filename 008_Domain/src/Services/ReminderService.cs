@@ -102,7 +102,7 @@ namespace Domain.Services
         {
             // The duplicate check runs before the insert without a transaction, so two concurrent
             // adds of one type can both pass.
-            var commMethods = await DbContext.CommunicationMethods
+            var typeExists = await DbContext.CommunicationMethods
                 .AnyAsync(cm => cm.Type == model.Type && cm.PersonId == personId);
 
             var newMethod = new CommunicationMethod()
@@ -114,7 +114,7 @@ namespace Domain.Services
             };
             
             // Each person may hold only one channel per Type.
-            if(commMethods)
+            if(typeExists)
                 throw new InvalidOperationException($"A communication method of type {model.Type} already exists for this person.");
             
             await DbContext.CommunicationMethods.AddAsync(newMethod);

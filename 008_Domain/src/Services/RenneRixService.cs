@@ -74,10 +74,10 @@ namespace Domain.Services
         /// </summary>
         public async Task<bool> Delete(int id, CancellationToken ct)
         {
-            var exists = await DbContext.RenneRixs.FindAsync(new object[] { id }, ct);
-            if (exists != null)
+            var device = await DbContext.RenneRixs.FindAsync(new object[] { id }, ct);
+            if (device != null)
             {
-                DbContext.RenneRixs.Remove(exists);
+                DbContext.RenneRixs.Remove(device);
                 await this.DbContext.SaveChangesAsync(ct);
                 return true;
             }

@@ -189,13 +189,13 @@ namespace Domain.Services
             return await CreateFromModel(result, ct);
         }
 
-        public async Task<bool> UpdateExternalId(int fitTestId, string externalId, CancellationToken ct)
+        public async Task<bool> UpdateExternalId(int respiratorId, string externalId, CancellationToken ct)
         {
             bool successfulUpdate = false;
 
             // Retrieve the existing respirator
             var respirator = await DbContext.Respirators
-                .Where(ft => ft.Id == fitTestId)
+                .Where(r => r.Id == respiratorId)
                 .FirstOrDefaultAsync(new CancellationToken());
             if (respirator != null) {
 
@@ -447,8 +447,7 @@ namespace Domain.Services
                 Name = model.Name,
                 _tenantId = model._tenantId
             };
-            var result = await CreateManufacturerEntity(entity, ct);
-            model.Id = result;
+            model.Id = await CreateManufacturerEntity(entity, ct);
             return model.Id;
         }
 
@@ -546,9 +545,9 @@ namespace Domain.Services
             }
         }
 
-        public async Task<bool> DeleteManufacturer(string id, CancellationToken ct)
+        public async Task<bool> DeleteManufacturer(string name, CancellationToken ct)
         {
-            var manufacturer = await GetManufacturerByNameEntity(id, ct);
+            var manufacturer = await GetManufacturerByNameEntity(name, ct);
             if (manufacturer != null)
             {
                 DbContext.RespiratorManufacturers.Remove(manufacturer);
@@ -659,9 +658,9 @@ namespace Domain.Services
             return await CreateFromModel(model, ct);
         }
 
-        public async Task copyRespiratorsList(int? tenantId, List<RespiratorModel> model, CancellationToken ct)
+        public async Task copyRespiratorsList(int? tenantId, List<RespiratorModel> respirators, CancellationToken ct)
         {
-            foreach (var respirator in model)
+            foreach (var respirator in respirators)
             {
                 await copyRespirator(tenantId, respirator, ct);
 

@@ -335,24 +335,24 @@ public class UserService : BaseService
             else
             {
                 // Either lookup may return null; the checks below handle each combination.
-                var orgPermission = (await GetUserContextForOrg(userSubId, org.Parent.Id, ct))!;
+                var parentPermission = (await GetUserContextForOrg(userSubId, org.Parent.Id, ct))!;
                 var orgSelfPermission = (await GetUserContextForOrg(userSubId, org.Id, ct))!;
-                if (orgPermission != null && orgSelfPermission != null)
+                if (parentPermission != null && orgSelfPermission != null)
                 {
                     // On equal values the organization's own role is returned, which is the same
                     // value anyway.
-                    if (orgPermission.Role > orgSelfPermission.Role)
+                    if (parentPermission.Role > orgSelfPermission.Role)
                     {
-                        return orgPermission.Role;
+                        return parentPermission.Role;
                     }
                     else
                     {
                         return orgSelfPermission.Role;
                     }
                 }
-                else if (orgPermission != null)
+                else if (parentPermission != null)
                 {
-                    return orgPermission.Role;
+                    return parentPermission.Role;
                 }
                 else if (orgSelfPermission != null)
                 {

@@ -210,7 +210,7 @@ namespace Domain.Services.EmailService
                 new EmailAddress(Environment.GetEnvironmentVariable("SENDGRID_FROM_EMAIL"), "SENDGRID_FROM_NAME"), 
                 recieverEmails, 
                 template, 
-                templateData.Cast<object>().ToList());
+                templateData);
 
             // new Guid() is always the all-zero value, so every batch carries the same key.
             message.AddCustomArg("welvilia_msg_key", new Guid().ToString());

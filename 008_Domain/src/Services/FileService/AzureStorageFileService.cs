@@ -83,16 +83,16 @@ namespace Domain.Services.FileService
         {
             // The file is stored and recorded even when no user has this id; the new id is
             // returned either way.
-            var tempId = await this.UploadFile(file);
+            var fileId = await this.UploadFile(file);
             var user = await DbContext.Users.Where(u => u.Id == userID).FirstOrDefaultAsync();
 
             if (user != null)
             {
-                user.SignatureImageId = tempId;
+                user.SignatureImageId = fileId;
                 await DbContext.SaveChangesAsync();
             }
 
-            return tempId;
+            return fileId;
 
 
         }
@@ -100,16 +100,16 @@ namespace Domain.Services.FileService
         public async Task<int> UploadLogoFile(int orgID, FileUploadModel file)
         {
             // As with signatures, an unknown organization still leaves the uploaded file recorded.
-            var tempId = await this.UploadFile(file);
+            var fileId = await this.UploadFile(file);
             var org = await DbContext.Organizations.Where(u => u.Id == orgID).FirstOrDefaultAsync();
 
             if (org != null)
             {
-                org.LogoFileId = tempId;
+                org.LogoFileId = fileId;
                 await DbContext.SaveChangesAsync();
             }
 
-            return tempId;
+            return fileId;
         }
 
         public async Task<FileDownloadModel> DownloadFile(int id)

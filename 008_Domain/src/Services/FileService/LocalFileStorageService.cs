@@ -69,29 +69,29 @@ namespace Domain.Services.FileService
         public async Task<int> UploadSignatureFile(int userID, FileUploadModel file)
         {
             // The file is kept and its id returned even when the user is not found.
-            var tempId = await this.UploadFile(file);
+            var fileId = await this.UploadFile(file);
             var user = await DbContext.Users.Where(u => u.Id == userID).FirstOrDefaultAsync();
 
             if (user != null)
             {
-                user.SignatureImageId = tempId;
+                user.SignatureImageId = fileId;
                 await DbContext.SaveChangesAsync();
             }
 
-            return tempId;
+            return fileId;
         }
         public async Task<int> UploadLogoFile(int orgID, FileUploadModel file)
         {
-            var tempId = await this.UploadFile(file);
+            var fileId = await this.UploadFile(file);
             var org = await DbContext.Organizations.Where(u => u.Id == orgID).FirstOrDefaultAsync();
 
             if (org != null)
             {
-                org.LogoFileId = tempId;
+                org.LogoFileId = fileId;
                 await DbContext.SaveChangesAsync();
             }
 
-            return tempId;
+            return fileId;
         }
         public void DeleteFile(int id)
         {
