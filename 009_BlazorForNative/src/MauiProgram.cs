@@ -179,8 +179,7 @@ public static class MauiProgram
             Console.WriteLine("The process failed: {0}", e.ToString());
         }
         
-        BlazorForNative.Client.MapperInitialization mapperInitialization = new BlazorForNative.Client.MapperInitialization();
-        mapperInitialization.Initialize();
+        new BlazorForNative.Client.MapperInitialization().Initialize();
         // There are two mapper configurations. The client one is kept in a static config and the
         // domain one is returned.
         MapperConfiguration mapperConfig = Domain.Mappers.MapperInitialization.Initialize();
@@ -250,10 +249,9 @@ public static class MauiProgram
                     backupService.CreateBackup(true);
                 } 
                 
-                bool debugging = false;
                 // Wait blocks startup until seeding finishes, so the UI never sees an unseeded
                 // database.
-                SeedDatabase.Seed(dbContext, debugging).Wait();
+                SeedDatabase.Seed(dbContext, debugSeeding: false).Wait();
                 
                 // Built by hand with the scoped context and the unkeyed domain mapper.
                 var respiratorService = new RespiratorService(dbContext, mapper);

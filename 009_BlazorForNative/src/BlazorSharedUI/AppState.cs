@@ -158,9 +158,8 @@ namespace BlazorSharedUI {
 						if (captionValue != null) {
 							string captionString = captionValue.ToString() ?? "";
 							if (captionString.Contains("(COM")) {
-								String name = captionString;
-								int index = name.IndexOf("(COM");
-								String com_name = name.Substring(index + 1).TrimEnd(')');
+								int index = captionString.IndexOf("(COM");
+								String com_name = captionString.Substring(index + 1).TrimEnd(')');
 								var device_id = (device["deviceid"].ToString()) ?? "";
 								var VID_index = device_id.IndexOf("VID_");
 								var PID_index = device_id.IndexOf("PID_");
@@ -263,8 +262,7 @@ namespace BlazorSharedUI {
 		}
 
 		public async Task<ManageOrganization> GetOrganizationSettings() {
-			ManageOrganization OrganizationSettings = await ApiClient.Settings_GetOrganizationSettingsAsync();
-			return OrganizationSettings;
+			return await ApiClient.Settings_GetOrganizationSettingsAsync();
 		}
 		public async Task ResetOrgId()
 		{
@@ -314,7 +312,7 @@ namespace BlazorSharedUI {
 					CurrentUserInfoModel = await client.User_UserInfoAsync();
 					
 					if (CurrentUserInfoModel.CurrentTenant is not null) {
-						await SetOrgId((int)CurrentUserInfoModel.CurrentTenant.CurrentOrganization.Id);
+						await SetOrgId(CurrentUserInfoModel.CurrentTenant.CurrentOrganization.Id);
 					}
 				}
 				else
@@ -370,10 +368,7 @@ namespace BlazorSharedUI {
 					response.Stream.CopyTo(memoryStream);
 					bytes = memoryStream.ToArray();
 				}
-				string base64 = Convert.ToBase64String(bytes);
-
-				base64 = "data:image/png;base64," + @base64;
-				return base64;
+				return "data:image/png;base64," + Convert.ToBase64String(bytes);
 			}
 			catch (System.Exception e)
 			{
@@ -539,8 +534,8 @@ namespace BlazorSharedUI {
 				DialogResult result = fbd.ShowDialog();
 				if (result == DialogResult.OK && !string.IsNullOrWhiteSpace(fbd.SelectedPath))
 				{
-					string folderPath = Path.Combine(fbd.SelectedPath, filename);
-					using (FileStream fileStream = new FileStream(folderPath, FileMode.Create, FileAccess.Write))
+					string filePath = Path.Combine(fbd.SelectedPath, filename);
+					using (FileStream fileStream = new FileStream(filePath, FileMode.Create, FileAccess.Write))
 					{
 						stream.CopyTo(fileStream);
 					}

@@ -202,10 +202,10 @@ public class NativeAPIClient(
     /// </summary>
     async Task<FileResponse> IClient.CustomField_CreateAsync(ManageFieldModel field, CancellationToken cancellationToken)
     {
-        var newOrgId = getOrgId();
+        var orgId = getOrgId();
 
         var domainModel_param = mapper.Map<Domain.Models.CustomField.ManageFieldModel>(field);
-        await customFieldService.Create(domainModel_param, newOrgId);
+        await customFieldService.Create(domainModel_param, orgId);
 
         // FileResponse(200, …) with null headers and stream stands in for the HTTP success the
         // remote client would receive. Every mutating call below that returns FileResponse uses
@@ -220,9 +220,9 @@ public class NativeAPIClient(
 
     async Task<IList<ManageFieldModel>> IClient.CustomField_GetAsync(CancellationToken cancellationToken)
     {
-        var newOrgId = getOrgId();
+        var orgId = getOrgId();
         // Only fields belonging to the current organization are listed.
-        var domainModel = await customFieldService.Get(newOrgId, cancellationToken);
+        var domainModel = await customFieldService.Get(orgId, cancellationToken);
 
         return mapper.Map<List<ManageFieldModel>>(domainModel);
     }
@@ -609,8 +609,7 @@ public class NativeAPIClient(
         {
             // Simple concatenation. A null part yields a leading or trailing space; for example,
             // FirstName "Ann" with a null LastName gives "Ann ".
-            var userName = user.FirstName + " " + user.LastName;
-            test.OperatorName = userName;
+            test.OperatorName = user.FirstName + " " + user.LastName;
         }
 
         return mapper.Map<FitTestReportModel>(test);
@@ -1164,8 +1163,7 @@ public class NativeAPIClient(
     async Task<bool> IClient.Person_DeleteAsync(int personId, CancellationToken cancellationToken)
     {
         // A soft delete: the bool from the service is returned unchanged.
-        var result = await personService.SoftDelete(personId, cancellationToken);
-        return result;
+        return await personService.SoftDelete(personId, cancellationToken);
     }
 
     #endregion
@@ -1263,10 +1261,10 @@ public class NativeAPIClient(
     /// </summary>
     async Task<ProtocolModel> IClient.Protocol_CreateCopyAsync(ProtocolModel p, CancellationToken cancellationToken)
     {
-        var newOrgId = getOrgId();
+        var orgId = getOrgId();
 
         var dModel = mapper.Map<Domain.Models.Protocol.ProtocolModel>(p);
-        await protocolService.CreateByCopyModel(newOrgId, dModel, cancellationToken);
+        await protocolService.CreateByCopyModel(orgId, dModel, cancellationToken);
         return mapper.Map<ProtocolModel>(dModel);
     }
 
@@ -1487,8 +1485,8 @@ public class NativeAPIClient(
 
         // Same tenant resolution as the other respirator methods, with getOrgId inlined.
         var currentOrg = await organizationService.GetCurrentOrgInfo(getOrgId());
-        var respirators = await respiratorService.ListManufacturersByModel(currentOrg.TenantId, ct);
-        return mapper.Map<List<RespiratorManufacturerModel>>(respirators);
+        var manufacturers = await respiratorService.ListManufacturersByModel(currentOrg.TenantId, ct);
+        return mapper.Map<List<RespiratorManufacturerModel>>(manufacturers);
     }
 
     Task<int> IClient.Respirator_CreateManufacturerAsync(RespiratorManufacturerModel r)
@@ -1502,8 +1500,7 @@ public class NativeAPIClient(
     async Task<int> IClient.Respirator_CreateManufacturerAsync(RespiratorManufacturerModel r, CancellationToken ct)
     {
         var domainModel = mapper.Map<Domain.Models.Respirator.RespiratorManufacturerModel>(r);
-        var result = await respiratorService.CreateManufacturerModel(domainModel, ct);
-        return result;
+        return await respiratorService.CreateManufacturerModel(domainModel, ct);
     }
 
     Task<RespiratorManufacturerModel> IClient.Respirator_UpdateManufacturerAsync(RespiratorManufacturerModel r)
@@ -1687,8 +1684,7 @@ public class NativeAPIClient(
     {
         var orgId = getOrgId();
         var settings = await organizationService.GetSettings(orgId, cancellationToken);
-        var model = mapper.Map<ManageOrganization>(settings);
-        return model;
+        return mapper.Map<ManageOrganization>(settings);
     }
 
     /// <summary>
@@ -1791,8 +1787,8 @@ public class NativeAPIClient(
     /// </summary>
     async Task<TenantDetailModel> IClient.Tenant_GetDetailAsync(int tenantId, CancellationToken ct)
     {
-        var tenants = await tenantService.GetDetail(tenantId, ct);
-        return mapper.Map<TenantDetailModel>(tenants);
+        var detail = await tenantService.GetDetail(tenantId, ct);
+        return mapper.Map<TenantDetailModel>(detail);
     }
 
     Task<TenantCreateModel> IClient.Tenant_CreateTenantAsync(string name)
@@ -2207,10 +2203,7 @@ public class NativeAPIClient(
 
         var result = await importService.Import(orgId, mfdb, ct);
 
-        var importResult = result.Result;
-        var mapResult = mapper.Map<ImportResultModel>(result);
-
-        return GetImportRequestResult(importResult, mapResult);
+        return GetImportRequestResult(result.Result, mapper.Map<ImportResultModel>(result));
     }
 
     /// <summary>
@@ -2234,10 +2227,7 @@ public class NativeAPIClient(
         var orgId = getOrgId();
         var result = await importService.ValidateImport(orgId, mfdb, ct);
 
-        var importResult = result.Result;
-        var mapResult = mapper.Map<ImportResultModel>(result);
-
-        return GetImportRequestResult(importResult, mapResult);
+        return GetImportRequestResult(result.Result, mapper.Map<ImportResultModel>(result));
     }
 
     Task<ImportResultModel> IClient.Import_TryImportDBFileAsync(FileParameter file, string name)

@@ -48,7 +48,7 @@ namespace BlazorForNative.Client
 
             // GetService returns null for any service not registered, and that null is passed into
             // the client unchecked instead of failing here.
-            var service = new NativeAPIClient(
+            return new NativeAPIClient(
                 services.GetService<PersonService>(),
                 services.GetService<CustomFieldService>(),
                 services.GetService<ProtocolService>(),
@@ -68,7 +68,6 @@ namespace BlazorForNative.Client
                 mapper,
                 logger
                 );
-            return service;
         }
     }
 }
