@@ -271,7 +271,7 @@ namespace BlazorSharedUI
                             // Phase values above 1 come after the ambient sample, so that
                             // exercise's stored ambient is final. During the ambient phase, the
                             // live density is the ambient.
-                            if ((int)report.Phase > 1) // After ambient
+                            if (report.Phase > RenneRix.ExercisePhase.Ambient) // After ambient
                             {
                                 CurrentAmbient = report.Exercises[zeroIndexedCurrentEx].AmbientSampleDensity;
                             }
@@ -289,7 +289,7 @@ namespace BlazorSharedUI
                     {
                         // The first exercise's ambient is only final once the first exercise has
                         // moved past its ambient phase.
-                        if (zeroIndexedCurrentEx > 0 || (int)report.Phase > 1) // not ambient phase
+                        if (zeroIndexedCurrentEx > 0 || report.Phase > RenneRix.ExercisePhase.Ambient) // not ambient phase
                         {
                             CurrentAmbient = report.Exercises[0].AmbientSampleDensity;
                         }

@@ -462,8 +462,8 @@ public class SerialDevice : Device
         // The body line has the form "model,firmware,serial". Any other field count or a blank
         // field leaves m_pInfo null, so the wait in GetProductInfo fails and the command is
         // retried.
-        var splitDevices = lines[1].Split(',');
-        if (splitDevices.Length != 3)
+        var productInfoFields = lines[1].Split(',');
+        if (productInfoFields.Length != 3)
         {
             logger.Warning("Invalid product info string \"{response}\"", lines[1]);
             Console.WriteLine($"Invalid product info string \"{lines[1]}\"");
@@ -471,9 +471,9 @@ public class SerialDevice : Device
             return;
         }
 
-        var model = splitDevices[0];
-        var firmware = splitDevices[1];
-        var serial = splitDevices[2];
+        var model = productInfoFields[0];
+        var firmware = productInfoFields[1];
+        var serial = productInfoFields[2];
 
         logger.Information("Model: {modelNumber} Firmware: {firmwareVersion} Serial: {serialNumber}", model, firmware, serial);
         Console.WriteLine($"Model: {model} Firmware: {firmware} Serial: {serial}");

@@ -79,12 +79,11 @@ public class WebSerialHandler : ISerialHandler
         configuration.Add("baudRate", this.baudRate.ToString());
         // Passes a reference to this handler so the script can call WebSerialDataReceived; the
         // returned reader is kept because Disconnect hands it back to close the port.
-        var task = await this.JSRuntime.InvokeAsync<IJSObjectReference>(
+        this.reader = await this.JSRuntime.InvokeAsync<IJSObjectReference>(
             "webSerialOpenPort",
             this.serialPort, 
             DotNetObjectReference.Create<WebSerialHandler>(this)
         );
-        this.reader = task;
     }
     
     public async Task Disconnect()

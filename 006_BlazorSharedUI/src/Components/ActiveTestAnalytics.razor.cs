@@ -118,7 +118,7 @@ namespace BlazorSharedUI.Components
             builder.OpenComponent<LiveDataPoint>(27);
             builder.AddAttribute(28, "Title", (string)Loc[" Pass Value"]);
             // The pass value is passed as is, without the integer cast used for the counts.
-            builder.AddAttribute(29, "Value", (object?)PassValue);
+            builder.AddAttribute(29, "Value", PassValue);
             builder.AddAttribute(30, "TitleFontSize", 16);
             builder.CloseComponent();
             builder.CloseElement();
@@ -139,7 +139,7 @@ namespace BlazorSharedUI.Components
             builder.AddAttribute(41, "Value", (object?)Report.FitFactorToString(OverallFF, N95Mode));
             // Gives LiveDataPoint true, false or null, so the overall result is coloured only when
             // both the overall fit factor and the pass value are known.
-            builder.AddAttribute(42, "IsTestPassed", (object?)IsPassing(OverallFF, PassValue));
+            builder.AddAttribute(42, "IsTestPassed", IsPassing(OverallFF, PassValue));
             builder.AddAttribute(43, "TitleFontSize", 16);
             builder.CloseComponent();
             builder.CloseElement();

@@ -55,12 +55,9 @@ namespace BlazorSharedUI.Components
         {
             try
             {
-                IList<RespiratorModel> oldRespirators = await ApiClient.Respirator_ListAsync();
-                respirators = oldRespirators.ToList();
-                IList<ProtocolModel> oldProtocols = await ApiClient.Protocol_ListAsync();
-                protocols = oldProtocols.ToList();
-                IList<ManagePersonModel> oldPeople = await ApiClient.Person_ListAsync();
-                people = oldPeople.ToList();
+                respirators = (await ApiClient.Respirator_ListAsync()).ToList();
+                protocols = (await ApiClient.Protocol_ListAsync()).ToList();
+                people = (await ApiClient.Person_ListAsync()).ToList();
                 // Index i in this list matches SelectedRespiratorSizeIndex i that the new test
                 // modal returns.
                 respiratorSizes = new List<string>() { "S", "M", "L", "XL" };

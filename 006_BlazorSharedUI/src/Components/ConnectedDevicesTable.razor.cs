@@ -266,8 +266,7 @@ namespace BlazorSharedUI.Components
         /// </summary>
         private async Task CallInterop()
         {
-            var result = await AppState.jsRuntime.InvokeAsync<bool>("isNavigator");
-            isNavigationSerialExists = result;
+            isNavigationSerialExists = await AppState.jsRuntime.InvokeAsync<bool>("isNavigator");
         }
         protected void OpenNewTest(Device d)
         {
@@ -350,9 +349,9 @@ namespace BlazorSharedUI.Components
                 Position = ModalPosition.Middle
             };
 
-            var syncDataModal = Modal.Show<InfoModal>(string.Empty, parameters, modalOptions);
+            var infoModal = Modal.Show<InfoModal>(string.Empty, parameters, modalOptions);
 
-            var result = await syncDataModal.Result;
+            var result = await infoModal.Result;
         }
     }
 }

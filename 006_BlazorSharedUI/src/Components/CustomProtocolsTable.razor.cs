@@ -93,8 +93,8 @@ namespace BlazorSharedUI.Components
             {
                 // FirstOrDefault yields 0 when the id is absent, so only a match above zero counts
                 // as selected; an id of 0 or below never shows as checked.
-                var count = SelectedProtocolIds.Where(p => p == id).FirstOrDefault();
-                if(count > 0)
+                var matchingId = SelectedProtocolIds.Where(p => p == id).FirstOrDefault();
+                if(matchingId > 0)
                     isSelected = true;
             }
             return isSelected;

@@ -417,24 +417,24 @@ namespace BlazorSharedUI.Components
                     person = await ApiClient.Person_GetAsync(id);
                     // Only passing tests are kept, using the same fit factor comparison that sets
                     // Result in the table.
-                    var fittests = (await ApiClient.FitTest_ListForUserAsync(id)).Where(ft => ft.OverallFitFactor >= ft.RespiratorFitFactorPassLevel);
+                    var passingFitTests = (await ApiClient.FitTest_ListForUserAsync(id)).Where(ft => ft.OverallFitFactor >= ft.RespiratorFitFactorPassLevel);
 
                     // Keeps one test per respirator model, the one with the latest DueDate. The
                     // card then receives at most the first five groups, in the order GroupBy
                     // encounters them.
-                    var grouped = fittests.GroupBy(x => x.RespiratorModel);
+                    var grouped = passingFitTests.GroupBy(x => x.RespiratorModel);
 
-                    List<FitTestReportModel> gft_lst = new List<FitTestReportModel>();
+                    List<FitTestReportModel> latestPerModel = new List<FitTestReportModel>();
                     foreach (var g in grouped)
                     {
                         FitTestReportModel? val = g.MaxBy(t => t.DueDate);
                         if (val is not null)
                         {
-                            gft_lst.Add(val);
+                            latestPerModel.Add(val);
                         }
                     }
 
-                    fitTests = gft_lst.Where(ft => ft.DueDate > DateTimeOffset.Now).Take(5).ToList();
+                    fitTests = latestPerModel.Where(ft => ft.DueDate > DateTimeOffset.Now).Take(5).ToList();
                 }
                 catch (Exception ex)
                 {

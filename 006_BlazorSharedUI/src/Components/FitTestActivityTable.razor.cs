@@ -199,9 +199,7 @@ namespace BlazorSharedUI.Components
         /// </summary>
         protected string GetTestDate(FitTestReportModel test)
         {
-            var date = test.ExamDate;
-            var localDate = date.ToLocalTime();
-            return localDate.ToString("MM/dd/yyyy");
+            return test.ExamDate.ToLocalTime().ToString("MM/dd/yyyy");
         }
 
         /// <summary>
@@ -210,8 +208,7 @@ namespace BlazorSharedUI.Components
         /// </summary>
         protected string GetRespirator(FitTestReportModel test)
         {
-            var respirator = test.RespiratorManufacturerName + " " + test.RespiratorModel;
-            return respirator;
+            return test.RespiratorManufacturerName + " " + test.RespiratorModel;
         }
     }
 }

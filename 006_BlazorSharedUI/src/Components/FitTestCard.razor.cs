@@ -405,8 +405,8 @@ namespace BlazorSharedUI.Components
             };
             var parameters = new ModalParameters();
             parameters.Add("personID", this.person.Id);
-            var result = Modal.Show<ActualEmailFitTestCard>("", parameters, options);
-            await result.Result;
+            var modal = Modal.Show<ActualEmailFitTestCard>("", parameters, options);
+            await modal.Result;
         }
 
         /// <summary>

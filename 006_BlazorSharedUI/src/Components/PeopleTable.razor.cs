@@ -435,9 +435,9 @@ namespace BlazorSharedUI.Components
             builder.OpenElement(220, "option");
             // The current size is rendered first and marked as selected. The fixed choices below
             // skip that same value, so it never appears twice.
-            builder.AddAttribute(221, "value", (object)peoplePerPage);
+            builder.AddAttribute(221, "value", peoplePerPage);
             builder.AddAttribute(222, "selected");
-            builder.AddContent(223, (object)peoplePerPage);
+            builder.AddContent(223, peoplePerPage);
             builder.CloseElement();
             // The fixed sizes offered are 10, 20, 50 and 100. A stored size outside these still
             // shows, because the first option always carries the current value.

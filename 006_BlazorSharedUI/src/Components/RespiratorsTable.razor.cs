@@ -122,10 +122,10 @@ public class RespiratorsTable : ComponentBase
                 builder.OpenElement(133, "td");
                 // The numeric and boolean values are passed as object so they go through the
                 // AddContent overload that formats them as text.
-                builder.AddContent(134, (object)respirator.FitFactorPassLevel);
+                builder.AddContent(134, respirator.FitFactorPassLevel);
                 builder.CloseElement();
                 builder.OpenElement(136, "td");
-                builder.AddContent(137, (object)respirator.N95);
+                builder.AddContent(137, respirator.N95);
                 builder.CloseElement();
                 builder.OpenElement(139, "td");
                 builder.OpenElement(140, "button");
@@ -251,10 +251,10 @@ public class RespiratorsTable : ComponentBase
             builder.AddContent(69, respirator.Style);
             builder.CloseElement();
             builder.OpenElement(71, "td");
-            builder.AddContent(72, (object)respirator.FitFactorPassLevel);
+            builder.AddContent(72, respirator.FitFactorPassLevel);
             builder.CloseElement();
             builder.OpenElement(74, "td");
-            builder.AddContent(75, (object)respirator.N95);
+            builder.AddContent(75, respirator.N95);
             builder.CloseElement();
             if (!isImporting)
             {

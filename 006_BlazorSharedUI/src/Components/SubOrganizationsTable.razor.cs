@@ -84,7 +84,7 @@ public class SubOrganizationsTable : ComponentBase
                 if (showMembers)
                 {
                     builder.OpenElement(30, "td");
-                    builder.AddContent(31, (object)subOrg.MemberCount);
+                    builder.AddContent(31, subOrg.MemberCount);
                     builder.CloseElement();
                 }
                 if (ShowGoToButton)

@@ -332,8 +332,8 @@ namespace BlazorSharedUI.Components
 					HideCloseButton = true,
 					Position = ModalPosition.Middle
 				};
-				var deleteVehicleModal = Modal.Show<DangerModal>("", parameters, options);
-				var result = await deleteVehicleModal.Result;
+				var removeMemberModal = Modal.Show<DangerModal>("", parameters, options);
+				var result = await removeMemberModal.Result;
 				if (!result.Cancelled)
 				{
 					// The org id is read again just before the call, so a change in AppState since

@@ -620,8 +620,7 @@ namespace BlazorSharedUI.Components
                 return false;
             }
 
-            var isSuccessfulDownload = await DownloadCsvUsingJSRuntime(csv, DownloadCSVFilename);
-            return isSuccessfulDownload;
+            return await DownloadCsvUsingJSRuntime(csv, DownloadCSVFilename);
         }
 
         /// <summary>

@@ -13,11 +13,11 @@ namespace BlazorSharedUI.Models
         public const int defaultGeneratorOffN95 = 500;
         
 
-        public int concentrationWarningLevel { get; set; } = 30000;
-        public int generatorOnN95 { get; set; } = 100;
-        public int generatorOn { get; set; } = 3000;
-        public int generatorOffN95 { get; set; } = 500;
-        public int generatorOff { get; set; } = 5000;
+        public int concentrationWarningLevel { get; set; } = defaultConcentrationWarningLevel;
+        public int generatorOnN95 { get; set; } = defaultGeneratorOnN95;
+        public int generatorOn { get; set; } = defaultGeneratorOn;
+        public int generatorOffN95 { get; set; } = defaultGeneratorOffN95;
+        public int generatorOff { get; set; } = defaultGeneratorOff;
         public string currentPrinter { get; set; } = string.Empty;
 
         public const bool defaultEndTestOnFitFactorFail = false;
@@ -36,8 +36,7 @@ namespace BlazorSharedUI.Models
         /// </summary>
         public FitTestSetting Copy()
         {
-            var obj = (FitTestSetting)this.MemberwiseClone();
-            return obj;
+            return (FitTestSetting)this.MemberwiseClone();
         }
 
 

@@ -17,14 +17,14 @@ namespace BlazorSharedUI.Models
         public const int fitFactorCheckDefaultN95 = 200;
 
 
-        public int minParticlePassLevel { get; set; } = 1000;
-        public int minParticlePassLevel_n95 { get; set; } = 30;
-        public int highAmbientLevel { get; set; } = 30000;
-        public int highAmbientLevel_n95 { get; set; } = 30000;
-        public int zeroCountPassLevel { get; set; } = 30;
-        public int zeroCountPassLevel_n95 { get; set; } = 1;
-        public int fitFactorPassLevel { get; set; } = 25000;
-        public int fitFactorPassLevel_n95 { get; set; } = 200;
+        public int minParticlePassLevel { get; set; } = minAmbientDefault;
+        public int minParticlePassLevel_n95 { get; set; } = minAmbientDefaultN95;
+        public int highAmbientLevel { get; set; } = highAmbientDefault;
+        public int highAmbientLevel_n95 { get; set; } = highAmbientDefaultN95;
+        public int zeroCountPassLevel { get; set; } = zeroCheckDefault;
+        public int zeroCountPassLevel_n95 { get; set; } = zeroCheckDefaultN95;
+        public int fitFactorPassLevel { get; set; } = fitFactorCheckDefault;
+        public int fitFactorPassLevel_n95 { get; set; } = fitFactorCheckDefaultN95;
         public bool isN95Mode { get; set; }
         
         /// <summary>
@@ -32,8 +32,7 @@ namespace BlazorSharedUI.Models
         /// </summary>
         public ValidationSetting Copy()
         {
-            var obj = (ValidationSetting)this.MemberwiseClone();
-            return obj;
+            return (ValidationSetting)this.MemberwiseClone();
         }
 
 

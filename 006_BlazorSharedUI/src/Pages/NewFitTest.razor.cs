@@ -767,8 +767,8 @@ namespace BlazorSharedUI.Pages
                         testDto.OperatorId = await AppState.GetOperatorId();
                     }
 
-                    var fitTestDevice = await ApiClient.FitTest_CreateAsync(testDto);
-                    fitTestData.fitTestId = fitTestDevice.Id;
+                    var createdFitTest = await ApiClient.FitTest_CreateAsync(testDto);
+                    fitTestData.fitTestId = createdFitTest.Id;
 
                     fitTestData.TestStatusMessage = Loc["Status Failed Comfort Assessment"].Value;
                     fitTestData.TestCancelled = true;
@@ -806,7 +806,7 @@ namespace BlazorSharedUI.Pages
 
                     fitTestData.CompletedTestReport = new FitTestReportModel
                     {
-                        Id = fitTestDevice.Id,
+                        Id = createdFitTest.Id,
                         CompanyName = GetFitTestReportCompanyName(person, orgName),
                         DeviceSerialNumber = device.GetInfo().SerialNumber,
                         DueDate = DateTimeOffset.Now.AddMonths(protocol.TestingPeriod),
@@ -1056,7 +1056,7 @@ namespace BlazorSharedUI.Pages
                             exercises[i] = new FitTestExerciseModel();
                             exercises[i].ProtocolExerciseId = protocol.Exercises[i].Id;
                             exercises[i].DurationSeconds = protocol.Exercises[i].MaskSample + duration;
-                            exercises[i].FitFactor = (double) (int) fitTestData.FitFactors[i].GetValueOrDefault();
+                            exercises[i].FitFactor = (int) fitTestData.FitFactors[i].GetValueOrDefault();
                             exercises[i].Pass = fitTestData.FitFactors[i].GetValueOrDefault() >= respirator.FitFactorPassLevel;
                         }
 
@@ -1086,21 +1086,21 @@ namespace BlazorSharedUI.Pages
                         // The test is saved only after the comfort answer is known. The id that
                         // comes back links the card, its report and later note edits to the saved
                         // record.
-                        var fitTestDevice = await ApiClient.FitTest_CreateAsync(testDto);
+                        var createdFitTest = await ApiClient.FitTest_CreateAsync(testDto);
 
-                        fitTestData.fitTestId = fitTestDevice.Id;
-                        fitTestData.CompletedTestReport.Id = fitTestDevice.Id;
+                        fitTestData.fitTestId = createdFitTest.Id;
+                        fitTestData.CompletedTestReport.Id = createdFitTest.Id;
 
                         bool? includeOpSig = await AppState.getOperatorSignatureSetting();
                         bool? includeEmpSig = await AppState.getEmployeeSignatureSetting();
 
                         // Signatures are left out when their setting is null.
-                        var fitTestReportModel = await ApiClient.FitTest_GetReportWithOrgInfoAsync(fitTestDevice.Id, includeEmpSig ?? false, includeOpSig ?? false);
+                        var fitTestReportModel = await ApiClient.FitTest_GetReportWithOrgInfoAsync(createdFitTest.Id, includeEmpSig ?? false, includeOpSig ?? false);
 
                         await AppState.CompleteFitTest(fitTestReportModel);
 
                         testDto = null;
-                        fitTestDevice = null;
+                        createdFitTest = null;
                     }
 
                     // Fire-and-forget render one second after finishing, so late changes from the

@@ -377,22 +377,22 @@ namespace BlazorSharedUI.Pages
 
             // This increments CardCount first and uses the new value as the Id. The card is not
             // registered with the graph script here.
-            RealtimeCard newCheck = new RealtimeCard { Id = CardCount += 1 };
+            RealtimeCard newCard = new RealtimeCard { Id = CardCount += 1 };
             if (deviceId != null)
             {
-                newCheck.Device = ConnectedDevices.FirstOrDefault(d => d.deviceId == deviceId);
-                if (newCheck.Device == null)
+                newCard.Device = ConnectedDevices.FirstOrDefault(d => d.deviceId == deviceId);
+                if (newCard.Device == null)
                 {
                     logger.Information($"Could Not Match Device ID {deviceId}");
                 }
                 // A device card is also added through AddInitialDeviceCard, which registers it
                 // with the graph.
-                await AddInitialDeviceCard(newCheck.Device);
+                await AddInitialDeviceCard(newCard.Device);
                 StateHasChanged();
                 return;
             }
 
-            RealtimeCards.Add(newCheck);
+            RealtimeCards.Add(newCard);
 
             StateHasChanged();
         }
@@ -656,7 +656,7 @@ namespace BlazorSharedUI.Pages
 
                     if (report != null)
                     {
-                        bool done = ProcessRealtimeReport(report, card);
+                        ProcessRealtimeReport(report, card);
                     }
                 }
                 await UpdateGraphData();
@@ -683,7 +683,7 @@ namespace BlazorSharedUI.Pages
 
                     if (fData.HasValue)
                     {
-                        bool done = ProcessRealtimeFData(fData.Value, card);
+                        ProcessRealtimeFData(fData.Value, card);
                     }
                 }
                 await UpdateGraphData();
@@ -783,7 +783,7 @@ namespace BlazorSharedUI.Pages
 
                     card.AmbientValue = (float)ambientAve;
                     card.MaskValue = (float)mask;
-                    card.FitFactorValue = (float)normalizedFitFactor;
+                    card.FitFactorValue = normalizedFitFactor;
 
                     // CurrentValue follows the selected graph mode, so the next batch update plots
                     // the right series.

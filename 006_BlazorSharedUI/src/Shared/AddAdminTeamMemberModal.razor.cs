@@ -101,7 +101,7 @@ public class AddAdminTeamMemberModal : ComponentBase
                     builder.OpenElement(54, "option");
                     // The option value is the enum name, and the RoleType binder parses that name
                     // back into the enum.
-                    builder.AddAttribute(55, "value", (object)role);
+                    builder.AddAttribute(55, "value", role);
                     builder.AddContent(56, Enum.GetName(role));
                     builder.CloseElement();
                 }

@@ -236,7 +236,7 @@ namespace BlazorSharedUI.Shared
                 if (role == RoleType.Admin || role == RoleType.User)
                 {
                     builder.OpenElement(11, "option");
-                    builder.AddAttribute(12, "value", (object)role);
+                    builder.AddAttribute(12, "value", role);
                     builder.AddContent(13, Enum.GetName(role));
                     builder.CloseElement();
                 }

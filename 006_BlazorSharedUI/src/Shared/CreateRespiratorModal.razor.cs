@@ -490,7 +490,7 @@ namespace BlazorSharedUI.Shared
                     // and upper-cased; for example "Acme", "x1" and style 0 give "ACME X1 HALF
                     // MASK". styleOptions[style] throws if style is outside 0..4, which validation
                     // does not check above.
-                    var required_desr = $"{currentManu.Name} {model} {styleOptions[style]}".ToUpper();
+                    var description = $"{currentManu.Name} {model} {styleOptions[style]}".ToUpper();
                     var respirator = new RespiratorModel()
                     {
                         Id = (respirator_?.Id) ?? 0,
@@ -498,7 +498,7 @@ namespace BlazorSharedUI.Shared
                         ManufacturerId = currentManu.Id,
                         Model = model,
                         Style = styleOptions[style],
-                        Description = required_desr,
+                        Description = description,
                         FitFactorPassLevel = passValue,
                         N95 = n95,
                         ApprovalNIOSH = approvalNo,
@@ -572,7 +572,7 @@ namespace BlazorSharedUI.Shared
                 {
                     // Same upper-cased description rule as on update: manufacturer name, model and
                     // style text joined by single spaces.
-                    var required_desr = $"{currentManu.Name} {model} {styleOptions[style]}".ToUpper();
+                    var description = $"{currentManu.Name} {model} {styleOptions[style]}".ToUpper();
 
                     var respirator = new RespiratorModel()
                     {
@@ -580,7 +580,7 @@ namespace BlazorSharedUI.Shared
                         ManufacturerId = currentManu.Id,
                         Model = model,
                         Style = styleOptions[style],
-                        Description = required_desr,
+                        Description = description,
                         FitFactorPassLevel = passValue,
                         N95 = n95,
                         ApprovalNIOSH = approvalNo

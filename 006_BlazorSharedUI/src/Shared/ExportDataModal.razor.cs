@@ -114,16 +114,13 @@ namespace BlazorSharedUI.Shared
             // named Acme exported at 2:05:09 PM on 3 June 2024 gets Acme_06-03-2024_020509.
             var databaseName = Model.Name + DateTime.Now.ToString("_MM-dd-yyyy_hhmmss");
 
-            bool clean = !fullCopy;
-
-
             var exportDataModel = new ExportDataModel
             {
                 DatabaseName = databaseName,
                 SelectedPeopleIds = selectedPeopleIds,
                 Protocols = protocols,
                 Respirators = respirators,
-                CleanCopy = clean,
+                CleanCopy = !fullCopy,
             };
 
             FileResponse res = null;
@@ -146,7 +143,7 @@ namespace BlazorSharedUI.Shared
             else
             {
                 var fileName = databaseName + ".mfdb";
-                var reader = new DotNetStreamReference(stream: res.Stream);
+                var streamRef = new DotNetStreamReference(stream: res.Stream);
                 SetIsExporting(false);
                 if (AppState.EnvironmentType == EnvironmentType.BlazorNative)
                 {
@@ -155,7 +152,7 @@ namespace BlazorSharedUI.Shared
                     {
                         // If saving throws, filePath stays empty. The download dialog then reports
                         // failure, and explorer is still started with an empty quoted path.
-                        filePath = await AppState.OpenFileDirectoryChangingName(reader.Stream, fileName);
+                        filePath = await AppState.OpenFileDirectoryChangingName(streamRef.Stream, fileName);
                     }
                     catch (Exception ex)
                     {
@@ -184,7 +181,7 @@ namespace BlazorSharedUI.Shared
                 {
                     // The stream goes to JavaScript as a DotNetStreamReference, so the browser
                     // download reads the bytes from it.
-                    await JSRuntime.InvokeVoidAsync("openPdf", reader, fileName);
+                    await JSRuntime.InvokeVoidAsync("openPdf", streamRef, fileName);
                 }
 
 

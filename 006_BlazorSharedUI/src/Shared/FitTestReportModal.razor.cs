@@ -612,13 +612,11 @@ public class FitTestReportModal : ComponentBase
                 FitTest = fitTestReport,
                 FitTests = personFitTests
             };
-            var combinedPdfResponse = await ApiClient.Pdf_MultipleFitTestCombinedPdfAsync(new[] { combinedFitTestPdfObj });
-            return combinedPdfResponse;
+            return await ApiClient.Pdf_MultipleFitTestCombinedPdfAsync(new[] { combinedFitTestPdfObj });
         }
 
         // Without the card option, only the plain report PDF is requested for this test.
-        var fitTestReportResponse = await ApiClient.Pdf_FitTestReportAsync(fitTestReport);
-        return fitTestReportResponse;
+        return await ApiClient.Pdf_FitTestReportAsync(fitTestReport);
     }
 
 

@@ -222,8 +222,7 @@ namespace BlazorSharedUI.Shared
 
             // The result of WriteDB alone decides whether the success or the failure modal is
             // shown.
-            var status = await device.WriteDB(filename, fileBytes);            
-            return status;
+            return await device.WriteDB(filename, fileBytes);
         }
 
         private async Task ShowSyncSuccessModal()
@@ -279,14 +278,14 @@ namespace BlazorSharedUI.Shared
             parameters.Add("PeopleData", AllPeople);
             parameters.Add("showCheckbox", true);
 
-            var synopsisLevelModalOptions = new ModalOptions()
+            var selectPeopleModalOptions = new ModalOptions()
             {
                 Size = ModalSize.ExtraLarge,
                 HideCloseButton = true,
                 Position = ModalPosition.BottomCenter
             };
 
-            var result = await Modal.Show<SelectPeopleModal>("", parameters, synopsisLevelModalOptions).Result;
+            var result = await Modal.Show<SelectPeopleModal>("", parameters, selectPeopleModalOptions).Result;
             if (!result.Cancelled){
                 if(result.Data != null)
                 {

@@ -364,33 +364,33 @@ namespace BlazorSharedUI.Shared {
         /// These defaults match the property initializers in Validation. Each one lies inside its
         /// Range, so a reset never disables Save on that field's account.
         /// </summary>
-        protected void onDefault(DefaultStatus resetString) 
+        protected void onDefault(DefaultStatus resetStatus) 
         {
-            switch (resetString)
+            switch (resetStatus)
             {
                 case DefaultStatus.minAmb:
-                    validate.minParticlePassLevel = 1000;
+                    validate.minParticlePassLevel = ValidationSetting.minAmbientDefault;
                     break;
                 case DefaultStatus.highAmb:
-                    validate.highAmbientLevel = 30000;
+                    validate.highAmbientLevel = ValidationSetting.highAmbientDefault;
                     break;
                 case DefaultStatus.zeroChck:
-                    validate.zeroCountPassLevel = 30;
+                    validate.zeroCountPassLevel = ValidationSetting.zeroCheckDefault;
                     break;
                 case DefaultStatus.FitF:
-                    validate.fitFactorPassLevel = 25000;
+                    validate.fitFactorPassLevel = ValidationSetting.fitFactorCheckDefault;
                     break;
                 case DefaultStatus.minAmb95:
-                    validate.minParticlePassLevel_n95 = 30;
+                    validate.minParticlePassLevel_n95 = ValidationSetting.minAmbientDefaultN95;
                     break;
                 case DefaultStatus.highAmb95:
-                    validate.highAmbientLevel_n95 = 30000;
+                    validate.highAmbientLevel_n95 = ValidationSetting.highAmbientDefaultN95;
                     break;
                 case DefaultStatus.zeroChck95:
-                    validate.zeroCountPassLevel_n95 = 1;
+                    validate.zeroCountPassLevel_n95 = ValidationSetting.zeroCheckDefaultN95;
                     break;
                 case DefaultStatus.FitF95:
-                    validate.fitFactorPassLevel_n95 = 200;
+                    validate.fitFactorPassLevel_n95 = ValidationSetting.fitFactorCheckDefaultN95;
                     break;
             }
         

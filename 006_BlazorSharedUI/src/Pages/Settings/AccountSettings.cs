@@ -168,8 +168,8 @@ public partial class AccountSettings : ComponentBase
             builder.AddAttribute(71, "style", "display: inline-block");
             builder.AddAttribute(72, "class", "radius-8");
             builder.AddAttribute(73, "id", "signature-preview");
-            builder.AddAttribute(74, "width", (object)SignatureSrcWidth);
-            builder.AddAttribute(75, "height", (object)SignatureSrcHeight);
+            builder.AddAttribute(74, "width", SignatureSrcWidth);
+            builder.AddAttribute(75, "height", SignatureSrcHeight);
             // Shows the stored signature when one exists; otherwise a placeholder box at the same
             // size.
             if (AppState.CurrentUserInfoModel.SignatureId.HasValue)
@@ -184,9 +184,9 @@ public partial class AccountSettings : ComponentBase
             else
             {
                 builder.OpenElement(80, "div");
-                // Top padding is SignatureSrcHeightHalf, a quarter of the height (80 / 4 = 20px),
+                // Top padding is SignatureSrcHeightQuarter, a quarter of the height (80 / 4 = 20px),
                 // not half.
-                builder.AddAttribute(81, "style", $" padding-top: {SignatureSrcHeightHalf}px; border-radius: 8px; border: 1px #DBDDE0 solid; width: {SignatureSrcWidth}px; height: {SignatureSrcHeight}px");
+                builder.AddAttribute(81, "style", $" padding-top: {SignatureSrcHeightQuarter}px; border-radius: 8px; border: 1px #DBDDE0 solid; width: {SignatureSrcWidth}px; height: {SignatureSrcHeight}px");
                 builder.AddMarkupContent(82, "<div style=\"text-align: center; color: #1E2430; font-size: 14px; font-weight: 600; letter-spacing: 0.20px; word-wrap: break-word\">Upload Signature </div>");
                 builder.AddMarkupContent(83, "<div style=\"text-align: center; color: #52575C; font-size: 14px; font-weight: 500; letter-spacing: 0.20px; word-wrap: break-word\">.PNG files only</div>");
                 builder.CloseElement();
@@ -384,5 +384,5 @@ public partial class AccountSettings : ComponentBase
     /// </summary>
     private const int SignatureSrcWidth = 246;
     private const int SignatureSrcHeight = 80;
-    private const int SignatureSrcHeightHalf = SignatureSrcHeight / 4;
+    private const int SignatureSrcHeightQuarter = SignatureSrcHeight / 4;
 }

@@ -247,11 +247,11 @@ namespace BlazorSharedUI.Pages.Settings
 
 		protected override async Task OnInitializedAsync()
 		{
-			var operator_get = await ApiClient.User_GetAllUsersAsync();
+			var allUsers = await ApiClient.User_GetAllUsersAsync();
 			// Read the stored operator before the loop so the matching user can be preselected
 			// while the lists are filled.
 			operatorId = await AppState.GetOperatorId();
-			foreach (var operatorr in operator_get)
+			foreach (var operatorr in allUsers)
 			{
 				listOfOperators.Add(operatorr);
 				AlllistOfOperators.Add(operatorr);
@@ -292,11 +292,10 @@ namespace BlazorSharedUI.Pages.Settings
 				Position = Blazored.Modal.ModalPosition.Custom,
 				PositionCustomClass = "custom-modal-position"
 			};
-			var options = await Modal.Show<Shared.AddOperatorModal>("", modalOptions).Result;
-			if (!options.Cancelled && options.Data != null)
+			var result = await Modal.Show<Shared.AddOperatorModal>("", modalOptions).Result;
+			if (!result.Cancelled && result.Data != null)
 			{
-				var dataFromModalResult = options.Data;
-				if(dataFromModalResult is UserInfoModel operatorCreated)
+				if(result.Data is UserInfoModel operatorCreated)
                 {
 					// This local shadows the operatorId property and only holds the id returned
 					// for the new user.
@@ -436,7 +435,7 @@ namespace BlazorSharedUI.Pages.Settings
 					Position = Blazored.Modal.ModalPosition.Middle,
 					Class = "custom-modal-ft-card"
 				};
-				var options = await Modal.Show<Components.FinishSetUpOperator>("", modalOptions).Result;
+				await Modal.Show<Components.FinishSetUpOperator>("", modalOptions).Result;
 			}
 		}
 	}

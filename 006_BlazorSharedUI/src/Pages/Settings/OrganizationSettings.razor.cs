@@ -81,10 +81,10 @@ namespace BlazorSharedUI.Pages.Settings
         {
             Model = await GetModel();
 
-            var api = await ApiClient.CustomField_GetAsync();
-            foreach(var m in api)
+            var customFields = await ApiClient.CustomField_GetAsync();
+            foreach(var field in customFields)
             {
-                CustomFields.Add(m);
+                CustomFields.Add(field);
             }
 
             var regions = await ApiClient.Region_ListAsync();
@@ -423,14 +423,10 @@ namespace BlazorSharedUI.Pages.Settings
             if(field != null)
             {
                 var parameters = new ModalParameters();
-                var title = "Delete Custom Attribute";
-                parameters.Add("Title", title);
-                var bodyText = "Are you sure you want to delete this Custom Attribute: " + field.ShortName + "?";
-                parameters.Add("Body", bodyText);
-                var cancelText = "Cancel";
-                parameters.Add("CancelButtonText", cancelText);
-                var confirmText = "Delete";
-                parameters.Add("ConfirmButtonText", confirmText);
+                parameters.Add("Title", "Delete Custom Attribute");
+                parameters.Add("Body", "Are you sure you want to delete this Custom Attribute: " + field.ShortName + "?");
+                parameters.Add("CancelButtonText", "Cancel");
+                parameters.Add("ConfirmButtonText", "Delete");
 
                 var modalOptions = new ModalOptions()
                 {

@@ -178,17 +178,17 @@ public class TeamSettings : ComponentBase
             Invites = inviteTeam.ToList();
         }else if (!result.Cancelled)
         {
-            var SharedParameters = new ModalParameters();
-            SharedParameters.Add("Title", (string)SharedLoc["Error"]);
-            SharedParameters.Add("Body", (string)Loc["EmailError"]);
-            SharedParameters.Add("CloseButtonText", (string)SharedLoc["Close"]);
+            var errorParameters = new ModalParameters();
+            errorParameters.Add("Title", (string)SharedLoc["Error"]);
+            errorParameters.Add("Body", (string)Loc["EmailError"]);
+            errorParameters.Add("CloseButtonText", (string)SharedLoc["Close"]);
 
-            var SharedOptions = new ModalOptions()
+            var errorOptions = new ModalOptions()
             {
                 Position = ModalPosition.BottomCenter,
             };
 
-            Modal.Show<ErrorModal>("", SharedParameters, SharedOptions);
+            Modal.Show<ErrorModal>("", errorParameters, errorOptions);
         }
     }
 }
