@@ -586,33 +586,22 @@ namespace BlazorSharedUI.Pages
                 if (GraphMode == GraphingMode.FitFactor)
                 {
                     anyFailed = await SendRealtimeCommands(runningDevices);
-                    if (anyFailed)
-                    {
-                        // On failure the devices are stopped here, RealtimeStart is cleared and
-                        // the run is not started.
-                        await StopDevices(clearCommandError: false);
-                    }
                 }
                 else
                 {
                     anyFailed = await SendValveCommands(runningDevices);
-                    if (anyFailed)
-                    {
-                        await StopDevices(clearCommandError: false);
-                    }
                 }
             }
-            else
-            {
-                await StopDevices(clearCommandError: false);
-            }
-            RealtimeStart = DateTime.Now;
 
             if (anyFailed)
             {
+                // On failure the devices are stopped here, RealtimeStart is cleared and the run
+                // is not started.
+                await StopDevices(clearCommandError: false);
                 RealtimeStart = null;
                 return;
             }
+            RealtimeStart = DateTime.Now;
 
             // Only cards with a device are marked running. The read loops read from these cards
             // alone.
