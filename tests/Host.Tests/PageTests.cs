@@ -257,15 +257,25 @@ public class PageTests : IDisposable
             operators.Single(u => u.FirstName == "Second" && u.LastName == tag).SignatureId.HasValue));
     }
 
+    /// <summary>A passed fit test saved now for a new person "Eve T{tag}" with a new respirator "R{tag}" on a new device "D{tag}"; gives the device.</summary>
+    async Task<ManageDeviceModel> SavePassedTest(IClient client, int operatorId)
+    {
+        var device = await client.RenneRix_CreateAsync(new ManageDeviceModel { SerialNumber = "D" + tag, Model = RenneRixModel.Limerick, ReportedFirmwareVersion = "Version 2.0.1" });
+        var person = await client.Person_CreateAsync(new ManagePersonModel { FirstName = "Eve", LastName = "T" + tag, Company = "Acme", Location = "" });
+        var protocol = (await client.Protocol_ListAsync()).First(p => p.Exercises.Count > 0);
+        var maker = (await client.Respirator_ListManufacturersAsync()).First(m => m.Name == "3M").Id;
+        await client.Respirator_CreateAsync(new RespiratorModel { _tenantId = (await client.Organization_GetCurrentOrgInfoAsync()).TenantId, ManufacturerId = maker,
+            Model = "R" + tag, Style = "Half", Description = "", FitFactorPassLevel = 100 });
+        await client.FitTest_CreateAsync(new CreateFitTest { PersonId = person.Id, OperatorId = operatorId, DeviceId = device.Id,
+            ProtocolId = protocol.Id, RespiratorId = (await client.Respirator_ListAsync()).Single(r => r.Model == "R" + tag).Id, ExamDate = DateTimeOffset.Now, AverageAmbient = 4000,
+            OverallFitFactor = 120, MaskSize = "Medium", Notes = "", Exercises = protocol.Exercises.Select(e => new FitTestExerciseModel { ProtocolExerciseId = e.Id, FitFactor = 120, Pass = true }).ToList() });
+        return device;
+    }
+
     [Fact]
     public async Task DashboardAndValidationHistoryShowSavedTestsAndChecksAndAReportOpensAsAPdf()
     {
-        var device = await Client.RenneRix_CreateAsync(new ManageDeviceModel { SerialNumber = "D" + tag, Model = RenneRixModel.Limerick, ReportedFirmwareVersion = "Version 2.0.1" });
-        var person = await Client.Person_CreateAsync(new ManagePersonModel { FirstName = "Eve", LastName = "T" + tag, Company = "Acme", Location = "" });
-        var protocol = (await Client.Protocol_ListAsync()).First(p => p.Exercises.Count > 0);
-        await Client.FitTest_CreateAsync(new CreateFitTest { PersonId = person.Id, OperatorId = (await Client.User_GetAllUsersAsync()).First().Id, DeviceId = device.Id,
-            ProtocolId = protocol.Id, RespiratorId = (await Client.Respirator_ListAsync()).First().Id, ExamDate = DateTimeOffset.Now, AverageAmbient = 4000,
-            OverallFitFactor = 120, MaskSize = "Medium", Notes = "", Exercises = protocol.Exercises.Select(e => new FitTestExerciseModel { ProtocolExerciseId = e.Id, FitFactor = 120, Pass = true }).ToList() });
+        var device = await SavePassedTest(Client, (await Client.User_GetAllUsersAsync()).First().Id);
         await Client.ValidationCheck_CreateAsync(new ValidationCheckModel { CheckDate = DateTimeOffset.Now, DeviceId = device.Id, ParticleCount = 50, Ambient = 5000, MaximumFitFactor = 300, Pass = false });
 
         OpenAt("/dashboard");
@@ -293,16 +303,7 @@ public class PageTests : IDisposable
         using var fresh = new ProgramStart();
         using var session = fresh.Start();
         var client = session.Services.GetRequiredService<BaseClientFactory>().GetClient();
-        var operatorId = await client.User_CreateUserAsync("Ann", "Operator", "");
-        var device = await client.RenneRix_CreateAsync(new ManageDeviceModel { SerialNumber = "D" + tag, Model = RenneRixModel.Limerick, ReportedFirmwareVersion = "Version 2.0.1" });
-        var person = await client.Person_CreateAsync(new ManagePersonModel { FirstName = "Eve", LastName = "T" + tag, Company = "Acme", Location = "" });
-        var protocol = (await client.Protocol_ListAsync()).First(p => p.Exercises.Count > 0);
-        var maker = (await client.Respirator_ListManufacturersAsync()).First(m => m.Name == "3M").Id;
-        await client.Respirator_CreateAsync(new RespiratorModel { _tenantId = (await client.Organization_GetCurrentOrgInfoAsync()).TenantId, ManufacturerId = maker,
-            Model = "R" + tag, Style = "Half", Description = "", FitFactorPassLevel = 100 });
-        await client.FitTest_CreateAsync(new CreateFitTest { PersonId = person.Id, OperatorId = operatorId, DeviceId = device.Id,
-            ProtocolId = protocol.Id, RespiratorId = (await client.Respirator_ListAsync()).First().Id, ExamDate = DateTimeOffset.Now, AverageAmbient = 4000,
-            OverallFitFactor = 120, MaskSize = "Medium", Notes = "", Exercises = protocol.Exercises.Select(e => new FitTestExerciseModel { ProtocolExerciseId = e.Id, FitFactor = 120, Pass = true }).ToList() });
+        await SavePassedTest(client, await client.User_CreateUserAsync("Ann", "Operator", ""));
 
         var (view, dashboard, _) = ProgramUi.OpenAt(session.Services, new MemoryLocalStorage(), "/dashboard");
         using var _ = view;
