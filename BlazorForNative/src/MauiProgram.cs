@@ -255,7 +255,7 @@ public static class MauiProgram
                 
                 // Built by hand with the scoped context and the unkeyed domain mapper.
                 var respiratorService = new RespiratorService(dbContext, mapper);
-                respiratorService.UpdateManufacturersTenantId();
+                respiratorService.UpdateManufacturersTenantId().Wait();
             }   
             // An unflagged backup is made on every successful start, after the scope's context is
             // disposed.

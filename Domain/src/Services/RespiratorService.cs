@@ -532,7 +532,7 @@ namespace Domain.Services
             return result;
         }
 
-        public async void UpdateManufacturersTenantId(CancellationToken ct = default)
+        public async Task UpdateManufacturersTenantId(CancellationToken ct = default)
         {
             var manufacturersToUpdate = await DbContext.RespiratorManufacturers.ToListAsync(ct);
             foreach (var manufacturer in manufacturersToUpdate)
