@@ -32,6 +32,7 @@ public class FitTestTests
         var report = await fitTests.GetReportWithOrgInfo(1, test.Id, "", "", true, false, ct);
         Assert.Equal(("Acme", 250d), (report!.CompanyName, report.OverallFitFactor));
         Assert.Equal(test.Exercises.Count, report.Exercises.Count);
+        Assert.Null(await fitTests.GetReportWithOrgInfo(1, test.Id + 1000, "", "", true, false, ct));
 
         Assert.True(await fitTests.UpdateNotes(new FitTestNotesUpdateModel { TestId = test.Id, Notes = "rechecked" }, ct));
         var stored = await db.Get<FitTestService>().Get(test.Id, ct);

@@ -154,6 +154,10 @@ namespace Domain.Services
                 .IgnoreQueryFilters()
                 .FirstOrDefaultAsync(ft => ft.Id == id, ct);
             var fittestreport = mapper.Map<FitTestReportModel?>(test);
+            if (fittestreport == null)
+            {
+                return null;
+            }
 
             var orginfo = await orgService.GetCurrentOrgInfo(orgId);
             fittestreport.CompanyName = test?.Person?.Company;
