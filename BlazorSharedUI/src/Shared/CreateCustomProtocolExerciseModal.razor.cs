@@ -16,6 +16,8 @@ namespace BlazorSharedUI.Shared
     [Authorize]
     public class CreateCustomProtocolExerciseModal : ComponentBase
     {
+        private static readonly Serilog.ILogger logger = Serilog.Log.ForContext<CreateCustomProtocolExerciseModal>();
+
         /// <summary>
         /// A client is fetched from the factory on each access rather than being cached.
         /// </summary>
@@ -349,8 +351,8 @@ namespace BlazorSharedUI.Shared
         }
 
         /// <summary>
-        /// If the API call throws, Confirm is never reached and the modal stays open with the
-        /// user's input intact.
+        /// If the API call throws, the failure is logged, Confirm is never reached and the modal
+        /// stays open with the user's input intact.
         /// </summary>
         public async Task CreateExercise()
         {
@@ -362,14 +364,22 @@ namespace BlazorSharedUI.Shared
 
             // An update is sent only when editing an exercise that already has a positive Id. Any
             // other case creates a new exercise under this dialog's ProtocolId.
-            if (isEditing && exerciseModel.Id > 0)
+            try
             {
-                await ApiClient.Protocol_UpdateExerciseAsync(exerciseModel);
+                if (isEditing && exerciseModel.Id > 0)
+                {
+                    await ApiClient.Protocol_UpdateExerciseAsync(exerciseModel);
+                }
+                else 
+                {
+                    exerciseModel.ProtocolId = ProtocolId;
+                    await ApiClient.Protocol_CreateExerciseAsync(exerciseModel);
+                }
             }
-            else 
+            catch (System.Exception ex)
             {
-                exerciseModel.ProtocolId = ProtocolId;
-                await ApiClient.Protocol_CreateExerciseAsync(exerciseModel);
+                logger.Error(ex, ex.Message);
+                return;
             }
 
             StateHasChanged();
