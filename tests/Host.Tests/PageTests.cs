@@ -166,14 +166,17 @@ public class PageTests : IDisposable
         Fill("#lastname-input", "12");
         Press("Submit");
         PressIn("P" + tag, "fa-pencil-alt");
-        foreach (var exercise in new[] { "Bend", "Talk" })
+        foreach (var (exercise, animation) in new[] { ("Bend", "1"), ("Talk", "2") })
         {
             Press("Add Exercise");
             Fill("#exerciseName", exercise + tag);
             Fill("#maskSample", "40");
+            Fill("#style", animation);
             Press("Submit");
             Wait(() => Assert.Contains(exercise + tag, page.Markup));
         }
+        var created = Client.Protocol_ListAsync().Result.Single(p => p.Name == "P" + tag);
+        Assert.Equal(new[] { "BendingOver", "Talking" }, Client.Protocol_GetAsync(created.Id).Result.Exercises.Select(e => e.AnimationKey));
         Fill("#firstname-input", "Q" + tag);
         Press("Submit");
         Wait(() => page.FindAll("button").Single(b => b.TextContent == "Q" + tag).Click());

@@ -51,7 +51,7 @@ namespace BlazorSharedUI.Shared
         private readonly string formLabelClasses = "text-melnelix-black exo-400 font-size-12";
         private readonly string titleLabelClasses = "exo-700 font-size-24 text-melnelix-black";
 
-        private List<string> exerciseOption = new();
+        private List<LocalizedString> exerciseOption = new();
 
         /// <summary>
         /// Changing the name also recomputes the preview image, because the image path is derived
@@ -256,15 +256,15 @@ namespace BlazorSharedUI.Shared
         protected override void OnInitialized()
         {
             UpdateImagePreview();
-            exerciseOption.Add(Loc["Default"].Value);
-            exerciseOption.Add(Loc["BendingOver"].Value);
-            exerciseOption.Add(Loc["Talking"].Value);
-            exerciseOption.Add(Loc["SideToSide"].Value);
-            exerciseOption.Add(Loc["Grimace"].Value);
-            exerciseOption.Add(Loc["Jog"].Value);
-            exerciseOption.Add(Loc["UpDown"].Value);
-            exerciseOption.Add(Loc["Deep"].Value);
-            exerciseOption.Add(Loc["Normal"].Value);
+            exerciseOption.Add(Loc["Default"]);
+            exerciseOption.Add(Loc["BendingOver"]);
+            exerciseOption.Add(Loc["Talking"]);
+            exerciseOption.Add(Loc["SideToSide"]);
+            exerciseOption.Add(Loc["Grimace"]);
+            exerciseOption.Add(Loc["Jog"]);
+            exerciseOption.Add(Loc["UpDown"]);
+            exerciseOption.Add(Loc["Deep"]);
+            exerciseOption.Add(Loc["Normal"]);
         }
 
         protected async Task Cancel()
@@ -295,8 +295,8 @@ namespace BlazorSharedUI.Shared
         /// <summary>
         /// The select posts the option's position in exerciseOption, not its text. Position 0
         /// ("Default") and anything that fails to parse leave AnimationKey null; any other position
-        /// stores the localized text at that position, so the list order in OnInitialized must
-        /// match the rendered options.
+        /// stores the resource key at that position (for example "BendingOver"), whatever the UI
+        /// language, so the list order in OnInitialized must match the rendered options.
         /// </summary>
         private void UpdateAnimKey(ChangeEventArgs e)
         {
@@ -306,7 +306,7 @@ namespace BlazorSharedUI.Shared
             // instead of keeping it.
             if (int.TryParse(e.Value?.ToString(), out int selectedValue) && selectedValue > 0)
             {
-                exerciseModel.AnimationKey = exerciseOption[selectedValue];
+                exerciseModel.AnimationKey = exerciseOption[selectedValue].Name;
                 StateHasChanged();
             }
 
