@@ -53,6 +53,7 @@ namespace BlazorSharedUI.Shared
         protected string company { get; set; } = "";
         protected string employeeId { get; set; } = "";
         protected string location { get; set; } = "";
+        protected string membership { get; set; } = "";
         protected string language { get; set; } = "";
         protected string maxTeamLogins { get; set; } = "";
         protected string maxOrganizations { get; set; } = "";
@@ -158,8 +159,8 @@ namespace BlazorSharedUI.Shared
             // sit inside it.
             builder.OpenElement(11, "form");
             AddTextField(builder, 12, "firstName", SharedLoc["Name"], firstName, value => firstName = value);
-            AddTextField(builder, 13, "lastName", SharedLoc["Location"], lastName, value => lastName = value);
-            AddTextField(builder, 14, "company", SharedLoc["Membership"], company, value => company = value);
+            AddTextField(builder, 13, "location", SharedLoc["Location"], location, value => location = value);
+            AddTextField(builder, 14, "membership", SharedLoc["Membership"], membership, value => membership = value);
             AddTextField(builder, 15, "employeeId", SharedLoc["Employee Records"], employeeId, value => employeeId = value);
             AddTextField(builder, 16, "language", SharedLoc["Language"], language, value => language = value);
             AddTextField(builder, 17, "maxTeamLogins", SharedLoc["Max Team Logins"], maxTeamLogins, value => maxTeamLogins = value);
