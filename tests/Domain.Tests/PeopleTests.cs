@@ -28,6 +28,12 @@ public class PeopleTests
         var answer = Assert.Single(await db.Get<CustomFieldService>().GetPersonAnswer(id, ct));
         Assert.Equal(("Lab", "Dept"), (answer.Value, answer.ManageField.ShortName));
 
+        await fields.CreateOption(field, new ManageFieldOptionModel { ManageFieldOptionId = field.Id, Value = "Lab", Order = 0 });
+        await fields.CreateOption(field, new ManageFieldOptionModel { ManageFieldOptionId = field.Id, Value = "Shop", Order = 1 });
+        var shop = (long)db.Scalar("SELECT MAX(Id) FROM CustomFieldOptions")!;
+        await fields.UpdateOption(field, new ManageFieldOptionModel { ManageFieldOptionId = (int)shop, Order = 5 }, ct);
+        Assert.Equal("Lab 0,Shop 5", db.Scalar("SELECT group_concat(Value || ' ' || \"Order\", ',') FROM CustomFieldOptions"));
+
         Assert.True(await people.SoftDelete(id, ct));
         Assert.Empty(await db.Get<PersonService>().ListManagePerson(1, ct));
         Assert.True(await db.Get<PersonService>().UnDelete(id, ct));

@@ -59,13 +59,16 @@ public sealed class TestDatabase : IDisposable
     public T Get<T>() where T : notnull => Services.GetRequiredService<T>();
 
     /// <summary>Rows in a table, read straight from the database file.</summary>
-    public long Count(string table)
+    public long Count(string table) => (long)Scalar($"SELECT COUNT(*) FROM \"{table}\"")!;
+
+    /// <summary>The first value a query gives, read straight from the database file.</summary>
+    public object? Scalar(string sql)
     {
         using var connection = new SqliteConnection("Data Source=" + DbFile);
         connection.Open();
         using var command = connection.CreateCommand();
-        command.CommandText = $"SELECT COUNT(*) FROM \"{table}\"";
-        return (long)command.ExecuteScalar()!;
+        command.CommandText = sql;
+        return command.ExecuteScalar();
     }
 
     public void Dispose()

@@ -184,7 +184,7 @@ namespace Domain.Services
             CustomField? dbField = await DbContext.CustomFields.FindAsync(new object[] { field.Id }, ct);
             if (dbField != null)
             {
-                CustomFieldOption? option = dbField.Options.Where(o => o.CustomFieldId == optionId).First();
+                CustomFieldOption? option = dbField.Options.Where(o => o.Id == optionId).FirstOrDefault();
                 if (option != null)
                 {
                     option.Order = fieldOption.Order;
