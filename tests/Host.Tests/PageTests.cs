@@ -334,4 +334,23 @@ public class PageTests : IDisposable
         Press("Clean Copy");
         Wait(() => Assert.Contains("will be exported", page.Markup));
     }
+
+    [Fact]
+    public void SignInTakesTheAccountTheSettingsName()
+    {
+        using var renamed = app.WithWebHostBuilder(b => b.UseSetting("Login:User", "ann" + tag));
+        (ui, page, nav) = ProgramUi.OpenAt(renamed.Services, storage, "/login");
+        void SignIn(string user)
+        {
+            Fill("input[type=text]", user);
+            Fill("input[type=password]", "<password>");
+            Press("Sign in");
+        }
+        SignIn("melnelix");
+        Assert.EndsWith("/login", nav.Uri);
+        SignIn("ann" + tag);
+        Wait(() => Assert.EndsWith("/dashboard", nav.Uri));
+        ui.Dispose();
+        ui = null;
+    }
 }

@@ -2,6 +2,7 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
+using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
 using System.Threading;
@@ -18,6 +19,8 @@ namespace BlazorSharedUI.Pages
 
         [Inject] private NavigationManager Nav { get; set; }
 
+        [Inject] private IConfiguration Configuration { get; set; }
+
         private static readonly Serilog.ILogger logger = Serilog.Log.ForContext<Login>();
 
         /// <summary>
@@ -26,8 +29,11 @@ namespace BlazorSharedUI.Pages
         protected string user { get; set; } = "";
         protected string pass { get; set; } = "";
 
-        private string validUser = "melnelix";
-        private string validPass = "<password>";
+        /// <summary>
+        /// The account that signs in, from the settings (Login:User and Login:Password).
+        /// </summary>
+        private string validUser => Configuration["Login:User"];
+        private string validPass => Configuration["Login:Password"];
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
